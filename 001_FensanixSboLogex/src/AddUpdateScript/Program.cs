@@ -312,10 +312,10 @@ namespace AddUpdateScript
                     // x--?>" becomes " x".
                     query = query.Substring(0, pos) + query.Substring(pos + "--<?DB:".Length + dbType.Length, end - pos - "--<?DB:".Length - dbType.Length)
                             + query.Substring(end + "--?>".Length);
-                    // The text shrank by the opening marker, tag and closing marker, so end is
-                    // moved back to keep pointing just past the kept body, where the next search
+                    // The text before end shrank by the opening marker and tag, so end is moved
+                    // back by them to keep pointing just past the kept body, where the next search
                     // starts.
-                    end -= "--<?DB:".Length + dbType.Length + "--?>".Length;
+                    end -= "--<?DB:".Length + dbType.Length;
                 }
                 else
                 {

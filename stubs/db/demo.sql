@@ -1,0 +1,60 @@
+-- Demo company: countries, partners with ship-to addresses, warehouses, items, open deliveries,
+-- inventory transfers and return requests with their logistic units and pick list links, and
+-- purchase invoices of the transporters.
+INSERT INTO "OCRY" VALUES ('NL', 'Netherlands'), ('BE', 'Belgium'), ('DE', 'Germany'), ('FR', 'France');
+
+INSERT INTO "OCRD" VALUES
+    ('C10000', 'Jansen Meubelen BV', 'C'), ('C20000', 'Dupont Mobilier SA', 'C'), ('C30000', 'Moebel Mueller GmbH', 'C'),
+    ('V10000', 'DHL Freight', 'S'), ('V20000', 'DSV Road', 'S'), ('V30000', 'Local haulier', 'S');
+INSERT INTO "CRD1" VALUES
+    ('C10000', 'Ship to', 'S', 'Dorpsstraat 5', '3511 AB', 'Utrecht', 'NL'),
+    ('C10000', 'Ship to', 'B', 'Postbus 10', '3500 AA', 'Utrecht', 'NL'),
+    ('C20000', 'Entrepot', 'S', 'Rue de Lyon 10', '75012', 'Paris', 'FR'),
+    ('C30000', 'Lager', 'S', 'Hauptstrasse 7', '50667', 'Koeln', 'DE');
+
+INSERT INTO "OWHS" VALUES
+    ('01', 'Main warehouse', 'Havenweg 1', '3011 AA', 'Rotterdam', 'NL'),
+    ('02', 'Antwerp depot', 'Kaai 12', '2000', 'Antwerpen', 'BE'),
+    ('03', 'Venlo overflow', 'Industrieweg 3', '5928 PA', 'Venlo', 'NL');
+INSERT INTO "TORDENIA_OSWH" VALUES ('WH01', 'Rotterdam', '01', 'N'), ('WH02', 'Antwerp', '02', 'N'), ('WH03', 'Venlo', '03', 'N');
+
+INSERT INTO "OITM" VALUES ('A1000', 'Office chair', 'Y', 'N'), ('A2000', 'Desk', 'Y', 'N'), ('B1000', 'Desk set', 'Y', 'S');
+
+INSERT INTO "TORDENIA_LUID" VALUES
+    (1, 'PALLET', 1.8, 120.5, 1.2, 0.4), (2, 'PALLET', 1.5, 80, 0.9, 0.4), (3, 'PALLET', 2.0, 200, 1.5, 0.8), (4, 'PALLET', 1.8, 150, 1.4, 0.4),
+    (5, 'PALLET', 2.2, 300, 2.0, 0.8), (6, 'PALLET', 1.2, 90, 1.0, 0.4), (7, 'BOX', 0.6, 30, 0.3, 0.4);
+
+INSERT INTO "ODLN" VALUES
+    (1, 1001, '2026-12-01', 'O', '15', 'C10000', 'Jansen Meubelen BV', 'Ship to', 'Dorpsstraat 5, 3511 AB Utrecht, Netherlands'),
+    (2, 1002, '2026-12-02', 'O', '15', 'C20000', 'Dupont Mobilier SA', 'Entrepot', 'Rue de Lyon 10, 75012 Paris, France'),
+    (3, 1003, '2026-12-03', 'O', '15', 'C30000', 'Moebel Mueller GmbH', 'Lager', 'Hauptstrasse 7, 50667 Koeln, Germany'),
+    (4, 1004, '2026-12-04', 'O', '15', 'C10000', 'Jansen Meubelen BV', 'Ship to', 'Dorpsstraat 5, 3511 AB Utrecht, Netherlands'),
+    (5, 1005, '2026-11-20', 'C', '15', 'C20000', 'Dupont Mobilier SA', 'Entrepot', 'Rue de Lyon 10, 75012 Paris, France');
+INSERT INTO "DLN1" VALUES
+    (1, 0, 'A1000', 10, 1), (1, 1, 'A2000', 2, 1), (2, 0, 'A1000', 5, 2), (3, 0, 'A2000', 4, 3), (3, 1, 'A1000', 4, 4), (4, 0, 'A1000', 1, NULL),
+    (5, 0, 'A1000', 3, NULL);
+
+INSERT INTO "OWTR" VALUES
+    (1, 2001, '2026-12-02', 'O', '67', 'C20000', 'Dupont Mobilier SA', 'Entrepot', '02'),
+    (2, 2002, '2026-12-05', 'O', '67', NULL, NULL, NULL, '02');
+INSERT INTO "WTR1" VALUES (1, 0, 'A1000', 20, 5), (2, 0, 'A2000', 3, 6);
+
+INSERT INTO "ORRR" VALUES
+    (1, 3001, '2026-12-03', 'O', '234000031', 'C30000', 'Moebel Mueller GmbH', 'Lager', 'Hauptstrasse 7, 50667 Koeln, Germany'),
+    (2, 3002, '2026-12-06', 'O', '234000031', 'C10000', 'Jansen Meubelen BV', 'Ship to', 'Dorpsstraat 5, 3511 AB Utrecht, Netherlands');
+INSERT INTO "RRR1" VALUES (1, 0, 'A1000', 2, 7), (2, 0, 'A2000', 1, NULL);
+
+INSERT INTO "TORDENIA_PLPH" ("DocEntry", "DocDate", "WhsCode", "ShippingID") OVERRIDING SYSTEM VALUE VALUES
+    (1, '2026-11-30', 'WH01', 5001), (2, '2026-12-01', 'WH01', 5002), (3, '2026-12-01', 'WH01', 5003), (4, '2026-12-02', 'WH01', 5004);
+ALTER TABLE "TORDENIA_PLPH" ALTER COLUMN "DocEntry" RESTART WITH 5;
+INSERT INTO "TORDENIA_PLLI" VALUES
+    (1, 0, 1, 0, 'A1000', 10, 10), (1, 1, 1, 1, 'A2000', 2, 2), (2, 0, 2, 0, 'A1000', 5, 5), (3, 0, 3, 0, 'A1000', 20, 20),
+    (4, 0, 4, 0, 'A2000', 4, 4), (4, 1, 4, 1, 'A1000', 4, 4);
+INSERT INTO "TORDENIA_DLPL" ("SalesDeliveryNoteLineDocEntry", "SalesDeliveryNoteLineLineNum", "StockTransferDocEntry", "StockTransferLineNum", "PickListLineDocEntry", "PickListLineLineNum") VALUES
+    (1, 0, NULL, NULL, 1, 0), (1, 1, NULL, NULL, 1, 1), (2, 0, NULL, NULL, 2, 0), (NULL, NULL, 1, 0, 3, 0), (3, 0, NULL, NULL, 4, 0), (3, 1, NULL, NULL, 4, 1);
+
+INSERT INTO "OPCH" VALUES
+    (1, 7001, '2026-12-05', 'O', '18', 'V10000', 'DHL Freight', 1210, 210, 0),
+    (2, 7002, '2026-12-06', 'O', '18', 'V10000', 'DHL Freight', 605, 105, 50),
+    (3, 7003, '2026-12-06', 'O', '18', 'V20000', 'DSV Road', 968, 168, 0),
+    (4, 7004, '2026-11-28', 'C', '18', 'V10000', 'DHL Freight', 121, 21, 0);
