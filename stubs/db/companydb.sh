@@ -2,7 +2,8 @@
 # Stand-in for the ERP's company database server: a PostgreSQL cluster in a folder of its own on
 # 127.0.0.1:54329, holding the company database SBODemo_US_182 with the ERP's tables (erp.sql), the
 # warehouse product's tables and views (001_FensanixSboLogex/src/Data/Scripts) and demo data.
-# Programs reach it through FENSANIX_DB_SERVER=127.0.0.1:54329.
+# Programs reach it through FENSANIX_DB_SERVER=127.0.0.1:54329 (COMPANYDB_DIR and COMPANYDB_PORT
+# place a second cluster elsewhere).
 #   companydb.sh start        create the cluster if needed, start it, create the company if missing
 #   companydb.sh reset        drop the company and create it again with the demo data
 #   companydb.sh after-setup  demo data that needs the setup tool's user fields
@@ -11,7 +12,7 @@ set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../.." && pwd)
 dir=${COMPANYDB_DIR:-/var/tmp/fensanix-companydb}
-port=54329
+port=${COMPANYDB_PORT:-54329}
 db=SBODemo_US_182
 bin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)
 export PGPASSWORD='<DB_PASSWORD>'
