@@ -1,6 +1,7 @@
 -- Demo company: countries, partners with ship-to addresses, warehouses, items, open deliveries,
 -- inventory transfers and return requests with their logistic units and pick list links, and
--- purchase invoices of the transporters.
+-- purchase invoices of the transporters, stock of the warehouse product and a sales order that needs
+-- more than is free.
 INSERT INTO "OCRY" VALUES ('NL', 'Netherlands'), ('BE', 'Belgium'), ('DE', 'Germany'), ('FR', 'France');
 
 INSERT INTO "OCRD" VALUES
@@ -58,3 +59,17 @@ INSERT INTO "OPCH" VALUES
     (2, 7002, '2026-12-06', 'O', '18', 'V10000', 'DHL Freight', 605, 105, 50),
     (3, 7003, '2026-12-06', 'O', '18', 'V20000', 'DSV Road', 968, 168, 0),
     (4, 7004, '2026-11-28', 'C', '18', 'V10000', 'DHL Freight', 121, 21, 0);
+
+-- Stock of the warehouse product: quality statuses, bin locations (the receiving location is
+-- disallowed) and stock per location, batch and quality status. Warehouse 04 is not managed by it.
+INSERT INTO "OWHS" VALUES ('04', 'Drop shipments', 'Havenweg 1', '3011 AA', 'Rotterdam', 'NL');
+INSERT INTO "TORDENIA_QUST" VALUES ('OK', 'Released', 'Y'), ('QC', 'Quality check', 'N'), ('DAMAGED', 'Damaged', 'N');
+INSERT INTO "TORDENIA_BINL" VALUES ('WH01-A01', 'WH01', 'N'), ('WH01-A02', 'WH01', 'N'), ('WH01-RCV', 'WH01', 'Y'), ('WH02-A01', 'WH02', 'N');
+INSERT INTO "TORDENIA_STCK" ("BinLocationCode", "ItemCode", "ItemTransactionalInfoKey", "QualityStatusCode", "Quantity", "QuantityUom2") VALUES
+    ('WH01-A01', 'A1000', 101, 'OK', 12, 3), ('WH01-A02', 'A1000', 102, 'OK', 8, 2), ('WH01-RCV', 'A1000', 103, 'OK', 20, 5),
+    ('WH01-A02', 'A1000', 104, 'QC', 5, NULL), ('WH02-A01', 'A1000', 105, 'OK', 30, NULL), ('WH01-A01', 'A2000', NULL, 'OK', 10, NULL);
+
+-- Sales order 10: 25 chairs from Rotterdam (20 free there), 4 desks, 3 chairs from the unmanaged
+-- warehouse.
+INSERT INTO "ORDR" VALUES (10, 4010, '2026-12-07', '2026-12-14', 'O', '17', 'C10000', 'Jansen Meubelen BV');
+INSERT INTO "RDR1" VALUES (10, 0, '17', 'A1000', '01', 25, 25, 'O'), (10, 1, '17', 'A2000', '01', 4, 4, 'O'), (10, 2, '17', 'A1000', '04', 3, 3, 'O');

@@ -47,9 +47,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Extensions.Interfacing
 
             if (docEntry == null)
             {
-                // The message XML is passed as a format argument but the format string has no
-                // placeholder, so it is not logged.
-                s_log.ErrorFormat("Key with name 'DocEntry' is missing", msg.ToXml());
+                s_log.ErrorFormat("Key with name 'DocEntry' is missing: {0}", msg.ToXml());
                 return;
             }
 

@@ -53,7 +53,10 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
                 .Where(c => c.Value != null && c.Key.CanWrite);
         }
 
-        internal static List<SboBusinessObject> Select(TordeniaDbConnection conn, Type boType, string whereClause, string orderBy, int maxCount)
+        /// <summary>
+        /// The objects whose rows match the where clause; values are its parameters @p0, @p1, ...
+        /// </summary>
+        internal static List<SboBusinessObject> Select(TordeniaDbConnection conn, Type boType, string whereClause, string orderBy, int maxCount, params object[] values)
         {
             string sql = "SELECT * FROM " + SqlCommandHelper.EscapeTableName(GetTableName(boType))
                 + (string.IsNullOrWhiteSpace(whereClause) ? "" : " WHERE " + whereClause)
@@ -61,9 +64,15 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
                 + (maxCount > 0 ? " LIMIT " + maxCount.ToString(CultureInfo.InvariantCulture) : "");
             var table = new DataTable();
             using (IDbCommand command = conn.CreateCommand(sql))
-            using (IDataReader reader = command.ExecuteReader())
             {
-                table.Load(reader);
+                foreach (object value in values)
+                {
+                    AddParameter(command, value);
+                }
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    table.Load(reader);
+                }
             }
             var result = new List<SboBusinessObject>();
             foreach (DataRow row in table.Rows)

@@ -36,9 +36,13 @@ namespace Fensanix.Foundation.Data.Sbo.Providers.Generics
             return GetBOsByWhereClause(SqlCommandHelper.EscapeColumnName(column) + " = " + SqlCommandHelper.FormatAndEscapeColumnValue(value, Connection.DbCultureInfo), null).FirstOrDefault();
         }
 
-        protected List<T> GetBOsByWhereClause(string whereClause, string orderBy)
+        /// <summary>
+        /// The objects whose rows match the where clause, in the given order; values are the where
+        /// clause's parameters @p0, @p1, ...
+        /// </summary>
+        protected List<T> GetBOsByWhereClause(string whereClause, string orderBy, params object[] values)
         {
-            return TordeniaInternalBusinessObjectHelper.Select(Connection, typeof(T), whereClause, orderBy, 0).Cast<T>().ToList();
+            return TordeniaInternalBusinessObjectHelper.Select(Connection, typeof(T), whereClause, orderBy, 0, values).Cast<T>().ToList();
         }
 
         public virtual void AddBO(T bo)
