@@ -1,6 +1,7 @@
 -- Demo company: countries, partners with ship-to addresses, warehouses, items, open deliveries,
--- inventory transfers and return requests with their logistic units and pick list links, and
--- purchase invoices of the transporters.
+-- inventory transfers and return requests with their logistic units and pick list links,
+-- purchase invoices of the transporters, loading docks, and open sales orders and a sales invoice
+-- to make pick list proposals for.
 INSERT INTO "OCRY" VALUES ('NL', 'Netherlands'), ('BE', 'Belgium'), ('DE', 'Germany'), ('FR', 'France');
 
 INSERT INTO "OCRD" VALUES
@@ -58,3 +59,19 @@ INSERT INTO "OPCH" VALUES
     (2, 7002, '2026-12-06', 'O', '18', 'V10000', 'DHL Freight', 605, 105, 50),
     (3, 7003, '2026-12-06', 'O', '18', 'V20000', 'DSV Road', 968, 168, 0),
     (4, 7004, '2026-11-28', 'C', '18', 'V10000', 'DHL Freight', 121, 21, 0);
+
+-- Loading docks of WH01 and WH02; WH03 has none.
+INSERT INTO "TORDENIA_OSDK" VALUES ('D01', 'Rotterdam dock 1', 'WH01'), ('D02', 'Rotterdam dock 2', 'WH01'), ('D11', 'Antwerp dock 1', 'WH02');
+
+-- Open sales orders, two due today; order 4003 has lines in warehouses 01 and 02, order 4004 is
+-- closed. The invoice 6001 still has a line to deliver from warehouse 02.
+INSERT INTO "ORDR" VALUES
+    (1, 4001, CURRENT_DATE - 2, CURRENT_DATE, 'O', '17', 'C10000', 'Jansen Meubelen BV'),
+    (2, 4002, CURRENT_DATE - 1, CURRENT_DATE + 3, 'O', '17', 'C20000', 'Dupont Mobilier SA'),
+    (3, 4003, CURRENT_DATE - 1, CURRENT_DATE, 'O', '17', 'C30000', 'Moebel Mueller GmbH'),
+    (4, 4004, CURRENT_DATE - 9, CURRENT_DATE - 2, 'C', '17', 'C10000', 'Jansen Meubelen BV');
+INSERT INTO "RDR1" VALUES
+    (1, 0, '17', 'A1000', '01', 4, 4, 'O'), (1, 1, '17', 'A2000', '01', 1, 1, 'O'), (2, 0, '17', 'A2000', '01', 3, 2, 'O'),
+    (3, 0, '17', 'A1000', '01', 6, 6, 'O'), (3, 1, '17', 'A2000', '02', 2, 2, 'O'), (4, 0, '17', 'A1000', '01', 5, 0, 'C');
+INSERT INTO "OINV" VALUES (1, 6001, CURRENT_DATE - 1, CURRENT_DATE + 1, 'O', '13', 'C20000', 'Dupont Mobilier SA');
+INSERT INTO "INV1" VALUES (1, 0, '13', 'A1000', '02', 8, 8, 'O');

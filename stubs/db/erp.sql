@@ -71,3 +71,14 @@ CREATE TABLE "RDR1" (
     "DocEntry" INTEGER NOT NULL REFERENCES "ORDR", "LineNum" INTEGER NOT NULL, "ObjType" VARCHAR(20) NOT NULL DEFAULT '17',
     "ItemCode" VARCHAR(50) NOT NULL REFERENCES "OITM", "WhsCode" VARCHAR(8) NOT NULL REFERENCES "OWHS", "Quantity" NUMERIC(19,6) NOT NULL,
     "OpenQty" NUMERIC(19,6) NOT NULL, "LineStatus" CHAR(1) NOT NULL DEFAULT 'O', PRIMARY KEY ("DocEntry", "LineNum"));
+
+-- Sales invoices (object type 13); a reserve invoice keeps open quantities on its lines until they
+-- are delivered.
+CREATE TABLE "OINV" (
+    "DocEntry" INTEGER PRIMARY KEY, "DocNum" INTEGER NOT NULL, "DocDate" TIMESTAMP NOT NULL, "DocDueDate" TIMESTAMP NOT NULL,
+    "DocStatus" CHAR(1) NOT NULL DEFAULT 'O', "ObjType" VARCHAR(20) NOT NULL DEFAULT '13', "CardCode" VARCHAR(15) NOT NULL REFERENCES "OCRD",
+    "CardName" VARCHAR(100));
+CREATE TABLE "INV1" (
+    "DocEntry" INTEGER NOT NULL REFERENCES "OINV", "LineNum" INTEGER NOT NULL, "ObjType" VARCHAR(20) NOT NULL DEFAULT '13',
+    "ItemCode" VARCHAR(50) NOT NULL REFERENCES "OITM", "WhsCode" VARCHAR(8) NOT NULL REFERENCES "OWHS", "Quantity" NUMERIC(19,6) NOT NULL,
+    "OpenQty" NUMERIC(19,6) NOT NULL, "LineStatus" CHAR(1) NOT NULL DEFAULT 'O', PRIMARY KEY ("DocEntry", "LineNum"));

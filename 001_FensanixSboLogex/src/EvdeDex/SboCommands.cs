@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Linq;
 using Fensanix.Foundation.Data.DbClient;
 using Fensanix.Foundation.Data.SqlClient;
 using Fensanix.Foundation.Data.Sbo;
+using Fensanix.Foundation.Data.Sbo.DataObjects;
 
 
 namespace Fensanix.Sbo.Logex.EvdeDex
@@ -12,6 +16,12 @@ namespace Fensanix.Sbo.Logex.EvdeDex
     /// </summary>
     public static class SboCommands
     {
+        /// <summary>
+        /// Object type, header table and line table of the sales documents pick list proposals are
+        /// made for: sales orders and sales invoices.
+        /// </summary>
+        private static readonly string[][] s_salesDocumentTables = { new[] { "17", "ORDR", "RDR1" }, new[] { "13", "OINV", "INV1" } };
+
         /// <summary>
         /// Returns with query that selects data about delivery notification and stock transfer lines.
         /// </summary>
@@ -780,6 +790,107 @@ namespace Fensanix.Sbo.Logex.EvdeDex
             builder.Append(" = ");
             builder.Append(SqlCommandHelper.FormatAndEscapeColumnValue(lineNum, dbTool.CultureInfo));
 
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Returns with query that selects the loading docks (Code, Name) of the warehouse, if its
+        /// ERP warehouse is one of the given ones.
+        /// </summary>
+        /// <param name="whsCode">Warehouse of the warehouse product; null selects no dock.</param>
+        /// <param name="warehouses">Codes of the ERP warehouses shown to the user.</param>
+        /// <param name="dbTool"></param>
+        /// <returns></returns>
+        public static string GetQueryGetAllDestinationsForPickList(string whsCode, IEnumerable<string> warehouses, DbTool dbTool)
+        {
+            var builder = dbTool.GetQueryBuilder();
+
+            // An empty list of ERP warehouses is written as IN ( NULL ), which matches no dock,
+            // since IN ( ) is not valid SQL.
+            builder.Select.EscTableColumnNameWithAlias("TORDENIA_OSDK", "Code", "Code").Comma
+                          .EscTableColumnNameWithAlias("TORDENIA_OSDK", "Name", "Name").CRLF
+                   .From.EscTableName("TORDENIA_OSDK").CRLF
+                   .Join.EscTableName("TORDENIA_OSWH").On.EscTableColumnName("TORDENIA_OSWH", "Code").Eq.EscTableColumnName("TORDENIA_OSDK", "WhsCode").CRLF
+                   .Where.EscTableColumnName("TORDENIA_OSDK", "WhsCode").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(whsCode, dbTool.CultureInfo)).CRLF
+                   .And.EscTableColumnName("TORDENIA_OSWH", "SboWhsCode").In.AppendFormat("( {0} ) ", SqlCommandHelper.FormatAndEscapeColumnValue(warehouses.DefaultIfEmpty(null), dbTool.CultureInfo)).CRLF
+                   .OrderBy.EscTableColumnName("TORDENIA_OSDK", "Code");
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Returns with query that selects the sales orders and sales invoices among the given
+        /// documents that no pick list proposal has a line of.
+        /// </summary>
+        /// <param name="documentRefs">Sales orders (17) and sales invoices (13).</param>
+        /// <param name="culture"></param>
+        /// <returns></returns>
+        public static string GetAllSalesDocumentsNoProposalsMade(Collection<DocumentRef> documentRefs, CultureInfo culture)
+        {
+            var builder = new DbQueryBuilder();
+
+            // One SELECT per document type among the given documents; the ones after the first are
+            // joined by UNION ALL.
+            foreach (string[] tables in s_salesDocumentTables.Where(t => documentRefs.Any(d => d.DocType == t[0])))
+            {
+                string header = tables[1];
+                DbQueryBuilder branch = builder.ToString().Length == 0 ? builder : builder.Union.All.CRLF;
+                branch.Select.EscTableColumnName(header, "DocEntry").Comma.EscTableColumnName(header, "ObjType").Comma
+                             .EscTableColumnName(header, "DocNum").Comma.EscTableColumnName(header, "CardCode").Comma
+                             .EscTableColumnName(header, "CardName").Comma.EscTableColumnName(header, "DocDueDate").CRLF
+                     .From.EscTableName(header).CRLF
+                     .Where.EscTableColumnName(header, "DocEntry").In.AppendFormat("( {0} ) ", SqlCommandHelper.FormatAndEscapeColumnValue(documentRefs.Where(d => d.DocType == tables[0]).Select(d => d.DocEntry), culture)).CRLF
+                     .And.Append(" NOT EXISTS (").Select.Append("1").From.EscTableName("TORDENIA_PLPL")
+                          .Where.EscTableColumnName("TORDENIA_PLPL", "BaseType").Eq.EscTableColumnName(header, "ObjType")
+                          .And.EscTableColumnName("TORDENIA_PLPL", "BaseEntry").Eq.EscTableColumnName(header, "DocEntry").Append(")");
+            }
+            builder.OrderBy.EscColumnName("ObjType").Desc.Comma.EscColumnName("DocEntry");
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Returns with query that selects the open lines not completely proposed of those given
+        /// sales orders and sales invoices that a pick list proposal already has a line of, e.g.
+        /// the lines in a second warehouse of an order proposed for the first.
+        /// </summary>
+        /// <param name="documentRefs">Sales orders (17) and sales invoices (13).</param>
+        /// <param name="culture"></param>
+        /// <param name="dbTool"></param>
+        /// <returns></returns>
+        public static string GetAllSalesDocumentsPartiallyProposalsMade(Collection<DocumentRef> documentRefs, CultureInfo culture, DbTool dbTool)
+        {
+            var builder = dbTool.GetQueryBuilder();
+
+            // As in GetAllSalesDocumentsNoProposalsMade, one SELECT per document type. A line is
+            // not completely proposed while it is open and its open quantity is more than its
+            // proposal lines hold (PROPOSED, summed per line).
+            foreach (string[] tables in s_salesDocumentTables.Where(t => documentRefs.Any(d => d.DocType == t[0])))
+            {
+                string header = tables[1];
+                string lines = tables[2];
+                DbQueryBuilder branch = builder.ToString().Length == 0 ? builder : builder.Union.All.CRLF;
+                branch.Select.EscTableColumnName(lines, "DocEntry").Comma.EscTableColumnName(lines, "ObjType").Comma
+                             .EscTableColumnName(header, "DocNum").Comma.EscTableColumnName(header, "CardCode").Comma
+                             .EscTableColumnName(header, "CardName").Comma.EscTableColumnName(lines, "LineNum").Comma
+                             .EscTableColumnName(lines, "ItemCode").Comma.EscTableColumnName(lines, "WhsCode").Comma
+                             .EscTableColumnName(lines, "OpenQty").Comma
+                             .AppendFormat("isnull({0}, 0) AS {1}", SqlCommandHelper.EscapeTableColumnName("PROPOSED", "Quantity"), SqlCommandHelper.EscapeColumnName("ProposedQty")).CRLF
+                     .From.EscTableName(lines).CRLF
+                     .Join.EscTableName(header).On.EscTableColumnName(header, "DocEntry").Eq.EscTableColumnName(lines, "DocEntry").CRLF
+                     .LeftJoin.Append("(").Select.EscColumnName("BaseType").Comma.EscColumnName("BaseEntry").Comma.EscColumnName("BaseLine").Comma
+                              .AppendFormat("SUM({0}) AS {0}", SqlCommandHelper.EscapeColumnName("Quantity"))
+                              .From.EscTableName("TORDENIA_PLPL").GroupBy.EscColumnName("BaseType").Comma.EscColumnName("BaseEntry").Comma.EscColumnName("BaseLine")
+                          .Append(") AS ").EscTableName("PROPOSED")
+                          .On.EscTableColumnName("PROPOSED", "BaseType").Eq.EscTableColumnName(lines, "ObjType")
+                          .And.EscTableColumnName("PROPOSED", "BaseEntry").Eq.EscTableColumnName(lines, "DocEntry")
+                          .And.EscTableColumnName("PROPOSED", "BaseLine").Eq.EscTableColumnName(lines, "LineNum").CRLF
+                     .Where.EscTableColumnName(lines, "DocEntry").In.AppendFormat("( {0} ) ", SqlCommandHelper.FormatAndEscapeColumnValue(documentRefs.Where(d => d.DocType == tables[0]).Select(d => d.DocEntry), culture)).CRLF
+                     .And.EscTableColumnName(lines, "LineStatus").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue("O", culture))
+                     .And.AppendFormat("{0} - isnull({1}, 0) > 0", SqlCommandHelper.EscapeTableColumnName(lines, "OpenQty"), SqlCommandHelper.EscapeTableColumnName("PROPOSED", "Quantity")).CRLF
+                     .And.Append(" EXISTS (").Select.Append("1").From.EscTableName("TORDENIA_PLPL")
+                          .Where.EscTableColumnName("TORDENIA_PLPL", "BaseType").Eq.EscTableColumnName(lines, "ObjType")
+                          .And.EscTableColumnName("TORDENIA_PLPL", "BaseEntry").Eq.EscTableColumnName(lines, "DocEntry").Append(")");
+            }
+            builder.OrderBy.EscColumnName("ObjType").Desc.Comma.EscColumnName("DocEntry").Comma.EscColumnName("LineNum");
             return builder.ToString();
         }
     }

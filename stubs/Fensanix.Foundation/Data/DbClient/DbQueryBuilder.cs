@@ -16,6 +16,14 @@ namespace Fensanix.Foundation.Data.DbClient
 
         #endregion
 
+        /// <summary>
+        /// A builder whose CRLF writes a line break.
+        /// </summary>
+        public DbQueryBuilder()
+            : this(true)
+        {
+        }
+
         internal DbQueryBuilder(bool lineBreaks)
         {
             m_lineBreaks = lineBreaks;

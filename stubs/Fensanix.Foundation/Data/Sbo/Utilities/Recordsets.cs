@@ -58,6 +58,17 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
             }
         }
 
+        /// <summary>
+        /// All rows of the recordset, whatever its position, as the one table of a new data set;
+        /// the data set stays usable after the recordset is disposed.
+        /// </summary>
+        public static DataSet ConvertRecordsetToDataSet(ILog log, ISboRecordset recordset)
+        {
+            var dataSet = new DataSet();
+            dataSet.Tables.Add(((SboRecordset)recordset).Table.Copy());
+            return dataSet;
+        }
+
         #region Inner classes
 
         private class SboRecordset : ISboRecordset
@@ -68,6 +79,11 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
             public SboRecordset(DataTable table)
             {
                 m_table = table;
+            }
+
+            public DataTable Table
+            {
+                get { return m_table; }
             }
 
             public bool EoF
