@@ -6,3 +6,38 @@ namespace Fensanix.Foundation.Extensions
     {
     }
 }
+
+namespace Fensanix.Foundation.Data.Utilities
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fensanix.Foundation.Externals
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fensanix.Foundation.Math
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fensanix.Foundation.Utilities
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Fensanix.Foundation.SboGui.Controls.Attributes
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

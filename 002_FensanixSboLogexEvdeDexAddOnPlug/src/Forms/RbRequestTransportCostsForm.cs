@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Reflection;
 using System.Drawing;
 using System.Net;
@@ -33,7 +34,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         private SboDataTable m_resultDataTable;
         private SboButton m_cancelButton;
         private SboButton m_selectButton;
-        private const string WEBSERVICE = "http://transport-calc.example:5912/api/tcc/v1/calculation";
+        /// <summary>
+        /// The carriers' cost service: the setting TransportCostServiceUrl of the client's config,
+        /// or this address by default.
+        /// </summary>
+        private static string WEBSERVICE => ConfigurationManager.AppSettings["TransportCostServiceUrl"] ?? "http://transport-calc.example:5912/api/tcc/v1/calculation";
 
         public int DocEntry { get; set; }
         public bool FormIsRunning { get; private set; } = true;

@@ -1082,6 +1082,29 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         }
 
         /// <summary>
+        /// A row may hold a delivery, an inventory transfer or a return request, so the link
+        /// target is set from that row's document type just before the link opens.
+        /// </summary>
+        private void m_deliveriesMatrix_LinkPressed(object sender, SboMatrixEventArgs e)
+        {
+            if (e.BeforeAction && e.ColumnID == Definitions.DELIVERIES_MATRIX_DOCENTRY_COLUMN_ID)
+            {
+                switch (((SboMatrixComboBoxCell)m_deliveriesMatrix.GetCell(Definitions.DELIVERIES_MATRIX_DOCUMENT_TYPE_COLUMN_ID, e.Row)).Selected.Value)
+                {
+                    case @"15":
+                        m_deliveriesMatrixDocEntryColumn.LinkedBusinessObject = SboBusinessObjectType.cfl_DELIVERY_NOTES;
+                        break;
+                    case @"67":
+                        m_deliveriesMatrixDocEntryColumn.LinkedBusinessObject = SboBusinessObjectType.cfl_INVENTORY_TRANSFERS;
+                        break;
+                    case @"234000031":
+                        m_deliveriesMatrixDocEntryColumn.LinkedBusinessObject = SboBusinessObjectType.cfl_RETURN_REQUEST;
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
         /// Every column is searched in list order, and the first row whose text contains the typed
         /// value is selected. An empty search text matches the first row.
         /// </summary>
@@ -1804,10 +1827,10 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             Collection<TordeniaTransportOrderLineRB> linesToDelete = new Collection<TordeniaTransportOrderLineRB>();
                             // A saved line is dropped when no table row carries its LineNum. This
                             // is how rows removed from the matrix are deleted when the order is
-                            // saved. Lines that have no LineNum yet are always dropped here.
+                            // saved. Lines that have no LineNum yet are new and are kept.
                             foreach (TordeniaTransportOrderLineRB blLine in baseDocument.Lines)
                             {
-                                bool found = false;
+                                bool found = blLine.LineNum == null;
                                 if (blLine.LineNum != null)
                                 {
                                     int currentBlLineNum = blLine.LineNum.Value;
@@ -2151,7 +2174,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 {
                     // The form isn't saved, so data will be lost when the Data field is changed, therefore only estimatedCost, transporterCardCode, status and transportStatus are set
                     CurrentTransportOrder.EstimatedCost = CalculatedCost;
-                    CurrentTransportOrder.TransportStatus = TordeniaTransportStatusRB.NotPicked;
+                    CurrentTransportOrder.TransportStatus = TordeniaTransportStatusRB.NotPickedUp;
                     CurrentTransportOrder.TransporterCardCode = TransporterCode;
                     LoadFormData(CurrentTransportOrder, false);
                     // The code is cleared so that the same result is not applied again the next

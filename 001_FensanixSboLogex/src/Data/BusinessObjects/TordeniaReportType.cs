@@ -21,5 +21,11 @@ namespace Fensanix.Sbo.Logex.Data.BusinessObjects
 
         [SboColumnDefinition("Locked", SboBOColumnConverterType = typeof(SboBooleanConvertor))]
         public bool Locked { get; set; }
+
+        /// <summary>
+        /// The layout a report of this type is printed with when none is chosen.
+        /// </summary>
+        [SboColumnDefinition("DefaultLayout", CanBeNull = true)]
+        public string DefaultLayout { get; set; }
     }
 }

@@ -23,6 +23,20 @@ namespace Fensanix.Foundation.Data.Sbo
     }
 
     /// <summary>
+    /// Object types of the ERP by their object code; the cfl_ names are those of choose-from-lists.
+    /// </summary>
+    public enum SboBusinessObjectType
+    {
+        cfl_BUSINESS_PARTNERS = 2,
+        Invoice = 13,
+        cfl_DELIVERY_NOTES = 15,
+        SalesOrder = 17,
+        cfl_PURCHASE_INVOICES = 18,
+        cfl_INVENTORY_TRANSFERS = 67,
+        cfl_RETURN_REQUEST = 234000031
+    }
+
+    /// <summary>
     /// Kinds of connection handed out by <see cref="TordeniaDbConnectionMgr"/>.
     /// </summary>
     public enum TordeniaDbConnectionType
@@ -231,7 +245,8 @@ namespace Fensanix.Foundation.Data.Sbo
 
         /// <summary>
         /// Rewrites what the ERP's SQL Server takes and PostgreSQL does not: SELECT TOP n, a table
-        /// name before the column in UPDATE ... SET, NVARCHAR, and COUNT(*), which SQL Server
+        /// name before the column in UPDATE ... SET, an unquoted upper-case table name after FROM
+        /// (PostgreSQL would read it in lower case), NVARCHAR, and COUNT(*), which SQL Server
         /// returns as int.
         /// </summary>
         internal static string TranslateSql(string sql)
@@ -242,6 +257,7 @@ namespace Fensanix.Foundation.Data.Sbo
                 sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
             }
             sql = Regex.Replace(sql, @"(\bSET\s+)""[^""]+""\.(?="")", "$1", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bFROM\s+([A-Z][A-Z0-9_]*)\b", "FROM \"$1\"");
             sql = Regex.Replace(sql, @"\bNVARCHAR\b", "VARCHAR", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"\bCOUNT\s*\(\s*\*\s*\)", "CAST(COUNT(*) AS INT)", RegexOptions.IgnoreCase);
         }
