@@ -151,6 +151,7 @@ namespace TransportCostService
         private static void Answer(HttpListenerContext context, List<Tariff> tariffs)
         {
             HttpListenerResponse httpResponse = context.Response;
+            httpResponse.KeepAlive = false;
             string line = $"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath}";
             if (context.Request.HttpMethod != "POST" || context.Request.Url.AbsolutePath != CALCULATION_PATH)
             {
