@@ -110,13 +110,16 @@ namespace Fensanix.Foundation.SboGui.Controls.ComboBox
 
         public event EventHandler<SboComboBoxEventArgs> Select;
 
+        /// <summary>
+        /// Selects the value at the index; the Select events are raised.
+        /// </summary>
         public void SetSelection(int index)
         {
-            m_selected = ValidValues[index].Value;
+            RaiseSelect(ValidValues[index].Value);
         }
 
         /// <summary>
-        /// Selects the value; throws when it is not offered.
+        /// Selects the value; the Select events are raised. Throws when it is not offered.
         /// </summary>
         public void SetSelection(string value)
         {
@@ -124,7 +127,7 @@ namespace Fensanix.Foundation.SboGui.Controls.ComboBox
             {
                 throw new ArgumentException("Value not found: " + value, "value");
             }
-            m_selected = value;
+            RaiseSelect(value);
         }
 
         /// <summary>
@@ -146,6 +149,14 @@ namespace Fensanix.Foundation.SboGui.Controls.ComboBox
             {
                 throw new ArgumentException("Value not offered: " + value, "value");
             }
+            if (RaiseSelect(value))
+            {
+                UserChanged(0);
+            }
+        }
+
+        private bool RaiseSelect(string value)
+        {
             var before = new SboComboBoxEventArgs(true);
             if (Select != null)
             {
@@ -153,14 +164,14 @@ namespace Fensanix.Foundation.SboGui.Controls.ComboBox
             }
             if (before.Cancel)
             {
-                return;
+                return false;
             }
             m_selected = value;
             if (Select != null)
             {
                 Select(this, new SboComboBoxEventArgs(false));
             }
-            UserChanged(0);
+            return true;
         }
 
         internal override string Text

@@ -270,8 +270,15 @@ namespace Fensanix.Foundation.SboGui
             }
         }
 
+        /// <summary>
+        /// Shows the message in the status bar; an empty message clears it.
+        /// </summary>
         public void SetStatusBarMessage(string message, SboStatusBarMessageTime time, SboStatusBarMessageType type)
         {
+            if (string.IsNullOrEmpty(message))
+            {
+                return;
+            }
             Host.Output.WriteLine("Status bar [{0}]: {1}", type == SboStatusBarMessageType.None ? "Info" : type.ToString().Replace("smt_", ""), message);
         }
 
