@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's notification service types.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

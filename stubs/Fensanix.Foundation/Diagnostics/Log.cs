@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's logging.
 using System;
 
 namespace Fensanix.Foundation.Diagnostics

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's GUI layer: combo boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's GUI layer: form items and choose-from-lists.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's GUI layer: user data sources and data tables.
 using System;
 using System.Collections;
 using System.Data;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's GUI layer: grids.
 using System;
 using System.Collections.Generic;
 using System.Data;

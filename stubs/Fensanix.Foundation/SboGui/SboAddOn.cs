@@ -1,3 +1,5 @@
+// Working replacement for the vendor framework's GUI layer: the add-on, its host (the ERP
+// client, with its report renderer), menus, plug-ins and localized texts.
 using System;
 using System.Collections.Generic;
 using System.IO;

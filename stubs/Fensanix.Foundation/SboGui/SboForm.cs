@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's GUI layer: forms kept in memory.
 using System;
 using System.Collections;
 using System.Collections.Generic;

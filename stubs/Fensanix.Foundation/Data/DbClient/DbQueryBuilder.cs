@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: SQL query builder.
 using System.Text;
 using Fensanix.Foundation.Data.SqlClient;
 

@@ -1,5 +1,7 @@
+// Working replacement for the vendor framework's data layer: query builders, tables and views.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -70,7 +72,7 @@ namespace Fensanix.Foundation.Data.DbClient
             var primaryKey = (inherited == null ? null : inherited.Element("primaryKey")) ?? table.Element("primaryKey");
             string[] keyColumns = primaryKey == null ? new string[0] : primaryKey.Elements("column").Select(c => (string)c.Attribute("name")).ToArray();
 
-            var existing = new HashSet<string>(QueryStrings("SELECT column_name FROM information_schema.columns WHERE table_name = " + SqlCommandHelper.FormatAndEscapeColumnValue(name, CultureInfo)));
+            var existing = new HashSet<string>(QueryStrings("SELECT column_name FROM information_schema.columns WHERE table_name = @p0", name));
             if (existing.Count == 0)
             {
                 var definitions = columns.Select(ColumnSql).ToList();
@@ -169,18 +171,27 @@ namespace Fensanix.Foundation.Data.DbClient
 
         private bool ConstraintExists(string constraint)
         {
-            return QueryStrings("SELECT conname::text FROM pg_constraint WHERE conname = " + SqlCommandHelper.FormatAndEscapeColumnValue(constraint, CultureInfo)).Any();
+            return QueryStrings("SELECT conname::text FROM pg_constraint WHERE conname = @p0", constraint).Any();
         }
 
-        private List<string> QueryStrings(string query)
+        /// <summary>
+        /// The first column of the query's rows; the value is its parameter @p0.
+        /// </summary>
+        private List<string> QueryStrings(string query, string value)
         {
             var result = new List<string>();
             using (var command = m_connection.CreateCommand(query))
-            using (var reader = command.ExecuteReader())
             {
-                while (reader.Read())
+                IDbDataParameter parameter = command.CreateParameter();
+                parameter.ParameterName = "@p0";
+                parameter.Value = value;
+                command.Parameters.Add(parameter);
+                using (var reader = command.ExecuteReader())
                 {
-                    result.Add(reader.GetString(0));
+                    while (reader.Read())
+                    {
+                        result.Add(reader.GetString(0));
+                    }
                 }
             }
             return result;

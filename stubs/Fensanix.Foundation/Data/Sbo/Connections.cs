@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: connections to the company database stand-in.
 using System;
 using System.Collections.Generic;
 using System.Data;

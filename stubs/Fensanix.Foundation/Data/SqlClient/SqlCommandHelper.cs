@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: names and literals.
 using System;
 using System.Collections;
 using System.Globalization;

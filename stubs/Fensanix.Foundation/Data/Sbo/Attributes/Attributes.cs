@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: mapping attributes.
 using System;
 using Fensanix.Foundation.Data.Sbo.BusinessObjects.Definitions;
 

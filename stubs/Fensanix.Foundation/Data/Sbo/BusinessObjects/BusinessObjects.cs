@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: business objects.
 using System;
 using System.Linq;
 using Fensanix.Foundation.Data.Sbo.Attributes;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: document references.
 namespace Fensanix.Foundation.Data.Sbo.DataObjects
 {
     /// <summary>

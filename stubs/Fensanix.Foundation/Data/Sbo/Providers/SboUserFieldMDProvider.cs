@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: user fields.
 using System;
 using System.Data;
 using System.Globalization;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: conversions.
 using System;
 using System.Globalization;
 

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: reading and writing business objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: column convertors.
 namespace Fensanix.Foundation.Data.Sbo.BusinessObjects.Convertors
 {
     /// <summary>

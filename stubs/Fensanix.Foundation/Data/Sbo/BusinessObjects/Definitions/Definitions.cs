@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: field types and inherited table definitions.
 namespace Fensanix.Foundation.Data.Sbo.BusinessObjects.Definitions
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: documents.
 using System.Collections.ObjectModel;
 using System.Linq;
 using Fensanix.Foundation.Data.Sbo.Attributes;
@@ -56,8 +57,7 @@ namespace Fensanix.Foundation.Data.Sbo.BusinessObjects.Generics
         internal override void LoadDetails(TordeniaDbConnection connection)
         {
             Lines.Clear();
-            string where = SqlCommandHelper.EscapeColumnName("DocEntry") + " = " + SqlCommandHelper.FormatAndEscapeColumnValue(DocEntry, connection.DbCultureInfo);
-            foreach (TLine line in TordeniaInternalBusinessObjectHelper.Select(connection, typeof(TLine), where, SqlCommandHelper.EscapeColumnName("LineNum"), 0))
+            foreach (TLine line in TordeniaInternalBusinessObjectHelper.Select(connection, typeof(TLine), SqlCommandHelper.EscapeColumnName("DocEntry") + " = @p0", SqlCommandHelper.EscapeColumnName("LineNum"), 0, DocEntry))
             {
                 Lines.Add(line);
             }

@@ -1,3 +1,4 @@
+// Working replacement for the vendor framework's data layer: business object and document providers.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -33,7 +34,7 @@ namespace Fensanix.Foundation.Data.Sbo.Providers.Generics
         /// </summary>
         protected T GetBOByColumn(string column, object value)
         {
-            return GetBOsByWhereClause(SqlCommandHelper.EscapeColumnName(column) + " = " + SqlCommandHelper.FormatAndEscapeColumnValue(value, Connection.DbCultureInfo), null).FirstOrDefault();
+            return GetBOsByWhereClause(SqlCommandHelper.EscapeColumnName(column) + " = @p0", null, value).FirstOrDefault();
         }
 
         /// <summary>
@@ -94,10 +95,13 @@ namespace Fensanix.Foundation.Data.Sbo.Providers.Generics
         /// </summary>
         public TDocument GetBO(int docEntry)
         {
-            var result = new List<TDocument>();
-            string where = SqlCommandHelper.EscapeColumnName("DocEntry") + " = " + SqlCommandHelper.FormatAndEscapeColumnValue(docEntry, Connection.DbCultureInfo);
-            TordeniaInternalBusinessObjectHelper.GetBOsByWhereClause(null, Connection, typeof(TDocument), where, null, 1, true, result);
-            return result.FirstOrDefault();
+            var document = (TDocument)TordeniaInternalBusinessObjectHelper.Select(Connection, typeof(TDocument), SqlCommandHelper.EscapeColumnName("DocEntry") + " = @p0", null, 1, docEntry).FirstOrDefault();
+            if (document != null)
+            {
+                document.LoadDetails(Connection);
+                document.MarkStored();
+            }
+            return document;
         }
 
         /// <summary>
