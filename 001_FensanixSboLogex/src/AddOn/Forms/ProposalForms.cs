@@ -8,6 +8,7 @@ using Fensanix.Foundation.SboGui;
 using Fensanix.Foundation.SboGui.Controls;
 using Fensanix.Foundation.SboGui.Controls.Grid;
 using Fensanix.Foundation.SboGui.Data;
+using Fensanix.Sbo.Logex.Data.Providers;
 
 namespace Fensanix.Sbo.Logex.AddOn.Forms
 {
@@ -109,23 +110,10 @@ namespace Fensanix.Sbo.Logex.AddOn.Forms
         /// </summary>
         internal static DataTable Query(string query, params object[] values)
         {
-            var table = new DataTable();
             using (TordeniaDbConnection conn = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Internal))
-            using (IDbCommand command = conn.CreateCommand(query))
             {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    IDbDataParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = "@p" + i.ToString(CultureInfo.InvariantCulture);
-                    parameter.Value = values[i];
-                    command.Parameters.Add(parameter);
-                }
-                using (IDataReader reader = command.ExecuteReader())
-                {
-                    table.Load(reader);
-                }
+                return new TordeniaCommandProviderInternal(conn).Query(query, values);
             }
-            return table;
         }
 
         internal static void AddText(SboForm form, string uniqueId, string text)

@@ -1,9 +1,12 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Data;
 using System.Globalization;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
 using Fensanix.Foundation.Diagnostics;
+
+[assembly: InternalsVisibleTo("Fensanix.Sbo.Logex.AddOn")]
 
 namespace Fensanix.Sbo.Logex.Data.Providers
 {
