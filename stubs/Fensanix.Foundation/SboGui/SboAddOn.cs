@@ -131,7 +131,7 @@ namespace Fensanix.Foundation.SboGui
 
         public SboProgressBar CreateProgressBarLocalized(string messageKey, int maximum, bool stoppable)
         {
-            return new SboProgressBar(this, LocalizerHelperText(messageKey), maximum);
+            return new SboProgressBar(this, LocalizedText(messageKey), maximum);
         }
 
         /// <summary>
@@ -173,7 +173,10 @@ namespace Fensanix.Foundation.SboGui
             return result == DialogResult.None ? choices.Last() : result;
         }
 
-        internal string LocalizerHelperText(string key)
+        /// <summary>
+        /// The text of the key, or the key when it has none.
+        /// </summary>
+        internal string LocalizedText(string key)
         {
             return Localizer.GetText(key) ?? key;
         }
@@ -286,7 +289,7 @@ namespace Fensanix.Foundation.SboGui
 
         public void SetStatusBarMessageLocalized(string messageKey, SboStatusBarMessageTime time, SboStatusBarMessageType type)
         {
-            SetStatusBarMessage(Host.LocalizerHelperText(messageKey), time, type);
+            SetStatusBarMessage(Host.LocalizedText(messageKey), time, type);
         }
 
         public void SetStatusBarMessageLocalized(string messageKey, string defaultMessage, SboStatusBarMessageTime time, SboStatusBarMessageType type)
@@ -301,7 +304,7 @@ namespace Fensanix.Foundation.SboGui
 
         public DialogResult ShowMessageBoxLocalized(string messageKey, MessageBoxButtons buttons)
         {
-            return Host.Ask(Host.LocalizerHelperText(messageKey), buttons);
+            return Host.Ask(Host.LocalizedText(messageKey), buttons);
         }
 
         /// <summary>

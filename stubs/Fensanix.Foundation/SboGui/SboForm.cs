@@ -155,7 +155,7 @@ namespace Fensanix.Foundation.SboGui
 
         public string GetLocalizedMessage(string messageKey)
         {
-            return Parent.Host.LocalizerHelperText(messageKey);
+            return Parent.Host.LocalizedText(messageKey);
         }
 
         /// <summary>
