@@ -69,6 +69,18 @@ namespace Fensanix.Sbo.Logex.Tests
         }
 
         [Fact]
+        public void ADocumentWithoutPartnerIsAddedWithItsNumberAndDateAndEmptyAddress()
+        {
+            CompanyDb.Exec(m_connection, @"INSERT INTO ""OWTR"" VALUES (9102, 9202, '2026-12-11', 'O', '67', NULL, NULL, NULL, '01'); INSERT INTO ""WTR1"" VALUES (9102, 0, 'A1000', 1, 9103);");
+            m_session.Run("menu RB_00001", "menu 1282", "choose PMXC_001 T9101", "cell-select PMXMX_01 1 PMXMC_01 67", "cell-choose PMXMX_01 1 PMXML_02 9102");
+            Assert.Contains("| 67 Warehouse transfer | 9102 | 9202 | 2026-12-11 |  |  |  |  |  |", m_session.Run("show"));
+            Assert.Equal(new[] { "0.25", "7", "0.1" }, Values("PMXC_005", "PMXC_006", "PMXC_007"));
+
+            m_session.Run("click 1");
+            Assert.Equal(CompanyDb.Scalar(m_connection, "SELECT \"DocEntry\" FROM \"TORDENIA_TOHE_RB\" WHERE \"TransporterCardCode\" = 'T9101'"), CompanyDb.Scalar(m_connection, "SELECT \"U_TORDENIA_RB_TROR\" FROM \"OWTR\" WHERE \"DocEntry\" = 9102"));
+        }
+
+        [Fact]
         public void FindLoadsOneResultListsSeveralAndRecordsAreWalkedByDocEntry()
         {
             int first = AddOrder(TordeniaTransportStatusRB.Unknown), second = AddOrder(TordeniaTransportStatusRB.NotPickedUp), third = AddOrder(TordeniaTransportStatusRB.Unknown);

@@ -49,7 +49,7 @@ namespace SboClient
   choose <item> <key>            choose from the field's list the row with that key
   cell-select <matrix> <row> <column> <value>   pick a combo value in a cell
   cell-choose <matrix> <row> <column> <key>     choose from the cell's list
-  cell-click | cell-dblclick <matrix> <row> [<column>]
+  cell-click | cell-dblclick <matrix> <row> [<column>]   click a cell (no column: the row), e.g. before menu 1293
   cell-link <matrix|grid> <row> <column>        press the link arrow in a cell
   rightclick <matrix> <row>
   rows <grid> <row>[,<row>...]   select grid rows
@@ -148,10 +148,12 @@ namespace SboClient
                         Item<SboMatrix>(form, Arg(1)).PickFromListCell(Arg(3), int.Parse(Arg(2)), Rest(4));
                         break;
                     case "cell-click":
-                        Item<SboMatrix>(form, Arg(1)).ClickCell(Arg(3), int.Parse(Arg(2)));
+                        var clicked = Item<SboMatrix>(form, Arg(1));
+                        clicked.ClickCell(Arg(3) ?? clicked.Columns[0].UniqueID, int.Parse(Arg(2)));
                         break;
                     case "cell-dblclick":
-                        Item<SboMatrix>(form, Arg(1)).DoubleClickCell(Arg(3), int.Parse(Arg(2)));
+                        var doubleClicked = Item<SboMatrix>(form, Arg(1));
+                        doubleClicked.DoubleClickCell(Arg(3) ?? doubleClicked.Columns[0].UniqueID, int.Parse(Arg(2)));
                         break;
                     case "cell-link":
                         var grid = Item(form, Arg(1)) as SboGrid;

@@ -1450,17 +1450,17 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         if (dr.Read())
                         {
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID, row, strDocEntry);
-                            // Document data is cast directly, so the query must return DocNum as
-                            // Int32, DocDate as DateTime and the address fields as strings. A
-                            // DBNull value here throws.
+                            // The query must return DocNum as Int32 and DocDate as DateTime. A
+                            // document without a partner or ship-to address returns NULL in the
+                            // customer and address fields; those cells are left empty.
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCNUM_COLUMN_ID, row, (Int32)dr[@"DocNum"]);
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DATE_COLUMN_ID, row, (DateTime)dr[@"DocDate"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDCODE_COLUMN_ID, row, (String)dr[@"CardCode"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDNAME_COLUMN_ID, row, (String)dr[@"CardName"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_COUNTRY_COLUMN_ID, row, (String)dr[@"Country"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CITY_COLUMN_ID, row, (String)dr[@"City"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_ZIPCODE_COLUMN_ID, row, (String)dr[@"ZipCode"]);
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_STREET_COLUMN_ID, row, (String)dr[@"Street"]);
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDCODE_COLUMN_ID, row, dr[@"CardCode"].ToString());
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDNAME_COLUMN_ID, row, dr[@"CardName"].ToString());
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_COUNTRY_COLUMN_ID, row, dr[@"Country"].ToString());
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CITY_COLUMN_ID, row, dr[@"City"].ToString());
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_ZIPCODE_COLUMN_ID, row, dr[@"ZipCode"].ToString());
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_STREET_COLUMN_ID, row, dr[@"Street"].ToString());
                         }
                     }
                 }
