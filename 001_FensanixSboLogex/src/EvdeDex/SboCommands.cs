@@ -669,7 +669,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
                .CRLF.And.EscTableColumnName("TORDENIA_DOLL", "ObjType").Eq.EscTableColumnName("RDR1", "ObjType")
                .CRLF.Where.EscTableColumnName("TORDENIA_INLD", "BaseEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(docEntry, dbTool.CultureInfo))
                .CRLF.GroupBy.EscTableColumnName("TORDENIA_INLD", "BaseEntry").Comma.EscTableColumnName("TORDENIA_INLD", "BaseLine").Comma.EscTableColumnName("RDR1", "OpenQty").Comma.EscTableColumnName("TORDENIA_DOLL", "LockedQuantity")
-               .CRLF.AppendFormat("having(sum({0}) >= (isnull({1},0)- isnull({2}, 0)))"
+               .CRLF.AppendFormat("having(sum({0}) > (isnull({1},0)- isnull({2}, 0)))"
                     , SqlCommandHelper.EscapeTableColumnName("TORDENIA_INLD", "Quantity")
                     , SqlCommandHelper.EscapeTableColumnName("RDR1", "OpenQty")
                     , SqlCommandHelper.EscapeTableColumnName("TORDENIA_DOLL", "LockedQuantity"));

@@ -267,7 +267,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
                     // figures.
                     if (LUID == 0 || !intermediateBoxes.ContainsKey(LUID.Value.ToString()))
                     {
-                        intermediateBoxes.Add(LUID.Value.ToString(), 0);
+                        intermediateBoxes[LUID.Value.ToString()] = 0;
                         totalvolume += rs.GetTypedValue<double>("TotalVolume");
                         totalweight += rs.GetTypedValue<double>("TotalWeight");
                         loadingLength += rs.GetTypedValue<double>("LoadingMeter");

@@ -129,9 +129,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Extensions.Interfacing
                     }
                     catch (Exception ex)
                     {
-                        // Errors are logged and the delegate still returns true, so the
-                        // transaction is not retried for them.
+                        // Errors are logged and thrown on, so the transaction is rolled back and
+                        // retried, and the lockings of the next step are not made on a partial
+                        // reduction.
                         s_log.Error("", ex);
+                        throw;
                     }
                     return true;
                 });
@@ -261,6 +263,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Extensions.Interfacing
                     catch (Exception ex)
                     {
                         s_log.Error("", ex);
+                        throw;
                     }
 
                     return true;

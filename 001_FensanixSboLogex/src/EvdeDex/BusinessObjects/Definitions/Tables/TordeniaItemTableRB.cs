@@ -15,10 +15,10 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects.Definitions.Tables
                 public const string DESCR = "Loading length";
                 public const SboFieldType TYPE = SboFieldType.db_Float;
                 /// <summary>
-                /// The field is stored as a float with the percentage subtype, and the column name
-                /// says metres.
+                /// The field is stored as a float with the quantity subtype, as the item's business
+                /// object defines it.
                 /// </summary>
-                public const SboFieldSubType SUBTYPE = SboFieldSubType.st_Percentage;
+                public const SboFieldSubType SUBTYPE = SboFieldSubType.st_Quantity;
             }
         }
     }
