@@ -56,7 +56,7 @@ namespace Fensanix.Sbo.Logex.Tests
         [Fact]
         public void GeneratingMakesProposalsOpensThemAndReportsWhatIsLeft()
         {
-            m_session.Run("select CMB_WH WH9101", "rows GRID_SO 0");
+            m_session.Run("select CMB_WH WH9101", "select CMB_DK", "rows GRID_SO 0");
             Assert.Contains("Form opened: TordeniaPickListProposalForm", m_session.Run("click BTN_GEN_PL"));
             Assert.Equal("WH9101:D9101 0=17-9101-0:3", Proposals());
 

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.SboGui;
@@ -96,6 +97,15 @@ namespace Fensanix.Sbo.Logex.Tests
             Dispose();
             m_session.Run("click BTN_CALC");
             Thread.Sleep(1000);
+            Assert.Equal(0, ((SboGrid)m_session.Client.AddOn.ActiveForm.Controls.Find("4")).RowCount);
+
+            var listener = new HttpListener();
+            listener.Prefixes.Add(new Uri(ConfigurationManager.AppSettings["TransportCostServiceUrl"]).GetLeftPart(UriPartial.Authority) + "/");
+            listener.Start();
+            listener.BeginGetContext(r => { HttpListenerResponse response = listener.EndGetContext(r).Response; response.StatusCode = 503; response.Close(); }, null);
+            m_session.Run("click 1", "click BTN_CALC");
+            Thread.Sleep(1000);
+            listener.Stop();
             Assert.Equal(0, ((SboGrid)m_session.Client.AddOn.ActiveForm.Controls.Find("4")).RowCount);
         }
 

@@ -91,6 +91,7 @@ namespace Fensanix.Sbo.Logex.Tests
             Assert.True(Item("BTN_CHOO").Visible);
             m_session.Run("key PMXC_024 down", "key PMXC_024 down", "key PMXC_024 up", "click BTN_CHOO");
             Assert.Equal(second.ToString(), Values("PMXC_016")[0]);
+            Assert.False(Item("PMXC_011").Visible);
             m_session.Run("menu 1288");
             Assert.Equal(third.ToString(), Values("PMXC_016")[0]);
             m_session.Run("menu 1289", "menu 1289");
@@ -103,6 +104,11 @@ namespace Fensanix.Sbo.Logex.Tests
             m_session.Run("menu 1281", "set PMXC_001 T9101", "click 1", "cell-dblclick PMXMX_02 1");
             Assert.Equal(first.ToString(), Values("PMXC_016")[0]);
             Assert.Contains("No results found.", m_session.Run("menu 1281", "set PMXC_001 T9102", "click 1"));
+
+            m_session.Run("menu 1281", "set PMXC_001 T9101", "click 1", "click 2", "menu 1291", "set PMXC_009 Changed");
+            Assert.Contains("Changes that are not saved will be lost.", m_session.Answer("Cancel").Run("menu 1282"));
+            Assert.Equal("Changed", Values("PMXC_009")[0]);
+            Assert.Contains("Save the changes?", m_session.Answer("No").Run("close"));
         }
 
         [Fact]
@@ -146,9 +152,15 @@ namespace Fensanix.Sbo.Logex.Tests
             Assert.Contains("was changed by another user", m_session.Run("set PMXC_013 5", "click 1"));
             Assert.Equal(System.DBNull.Value, CompanyDb.Scalar(m_connection, "SELECT \"DieselTax\" FROM \"TORDENIA_TOHE_RB\" WHERE \"DocEntry\" = " + docEntry));
 
+            Assert.Contains("was changed by another user", m_session.Answer("Yes").Run("close"));
+            Assert.Single(m_session.Client.AddOn.Forms);
             Assert.Contains("Save the changes?", m_session.Answer("Cancel").Run("close"));
             Assert.Single(m_session.Client.AddOn.Forms);
             Assert.Contains("Form closed", m_session.Answer("No").Run("close"));
+
+            m_session.Answer("Yes").Run("menu RB_00001", "set PMXC_016 " + docEntry, "click 1", "set PMXC_013 5", "close");
+            Assert.Empty(m_session.Client.AddOn.Forms);
+            Assert.Equal(5m, CompanyDb.Scalar(m_connection, "SELECT \"DieselTax\" FROM \"TORDENIA_TOHE_RB\" WHERE \"DocEntry\" = " + docEntry));
         }
 
         private int AddOrder(TordeniaTransportStatusRB status, params string[] lines)

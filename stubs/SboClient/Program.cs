@@ -43,7 +43,7 @@ namespace SboClient
   forms | activate <form> | close   the open forms, activate one, close the active one
   set <item> <text>              type into a field ('set <item>' empties it)
   key <item> <key>               press a key in a field: a character or tab, up, down, home, end
-  select <item> <value>          pick a value of a combo box
+  select <item> [<value>]        pick a value of a combo box (without one, the blank entry)
   click <item>                   press a button
   link <item>                    press a linked button
   choose <item> <key>            choose from the field's list the row with that key
@@ -130,7 +130,7 @@ namespace SboClient
                         Item<SboEditText>(form, Arg(1)).PressKey(Key(Arg(2)));
                         break;
                     case "select":
-                        Item<SboComboBox>(form, Arg(1)).Choose(Rest(2));
+                        Item<SboComboBox>(form, Arg(1)).Choose(words.Length > 2 ? Rest(2) : " ");
                         break;
                     case "click":
                         Item<SboButton>(form, Arg(1)).PerformClick();

@@ -281,7 +281,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                                             // the first order, the combo value or the looked-up
                                             // first loading dock of the warehouse is reused for
                                             // every later order.
-                                            if (string.IsNullOrEmpty(loadDock))
+                                            if (string.IsNullOrWhiteSpace(loadDock))
                                             {
                                                 TordeniaOseDockProvider oseDockProvider = new TordeniaOseDockProvider(dbConn);
                                                 loadDock = oseDockProvider.GetFirstLoadingDockOfWarehouse(whsCode);
@@ -333,7 +333,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                                     {
                                         loadDock = m_cmbDock.Selected.Value.ToString();
                                     }
-                                    if (string.IsNullOrEmpty(loadDock))
+                                    if (string.IsNullOrWhiteSpace(loadDock))
                                     {
                                         TordeniaOseDockProvider oseDockProvider = new TordeniaOseDockProvider(dbConn);
                                         loadDock = oseDockProvider.GetFirstLoadingDockOfWarehouse(whsCode);

@@ -98,6 +98,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             catch (Exception ex)
             {
                 s_log.Debug(ex.Message, ex);
+                Parent.SetStatusBarMessage(ex.Message, SboStatusBarMessageTime.Medium, SboStatusBarMessageType.Error);
             }
         }
 
@@ -150,8 +151,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
 
-            // If writing the request body fails, the error is only logged and the code still goes
-            // on to request a response from the same request object.
+            // If writing the request body fails, the error is logged and thrown on, so no response
+            // is requested from the broken request.
             try
             {
                 request.Method = "POST";
@@ -172,23 +173,31 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             catch (Exception ex)
             {
                 s_log.Info($"Error during post call", ex);
+                throw;
             }
 
             try
             {
                 // The response is handled asynchronously: BeginGetResponse returns at once, so the
                 // Freezer in LoadFormData is released before the grid is filled, and
-                // ProcessResponse runs on a thread-pool thread. An exception thrown inside this
-                // lambda is not caught by the surrounding try block.
+                // ProcessResponse runs on a thread-pool thread. The surrounding try block does not
+                // catch what is thrown there, so the lambda catches it itself.
                 request.BeginGetResponse(x =>
                 {
-                    using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(x))
+                    try
                     {
-                        if (callback != null)
+                        using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(x))
                         {
-                            DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(ResponseData));
-                            callback(ser.ReadObject(response.GetResponseStream()) as ResponseData);
+                            if (callback != null)
+                            {
+                                DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(ResponseData));
+                                callback(ser.ReadObject(response.GetResponseStream()) as ResponseData);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        s_log.Debug($"Error during response call", ex);
                     }
                 }, null);
             }
@@ -200,8 +209,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 
         /// <summary>
         /// Returns the JSON body for the cost service built from the transport request view. If no
-        /// row matches DocEntry, the default property values are sent. On any error it returns
-        /// null, and GetPOSTResponse then fails while encoding that null.
+        /// row matches DocEntry, the default property values are sent. An error is logged and
+        /// thrown on, so no request is sent.
         /// </summary>
         private string CreateRequestString()
         {
@@ -251,7 +260,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             catch (Exception ex)
             {
                 s_log.Debug(ex.Message, ex);
-                return null;
+                throw;
             }
         }
 

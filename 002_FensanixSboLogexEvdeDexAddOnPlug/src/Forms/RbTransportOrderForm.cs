@@ -126,6 +126,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         private SboMatrixEditTextColumn m_deliveriesMatrixZipCodeColumn;
         private SboMatrixEditTextColumn m_deliveriesMatrixStreetColumn;
         private bool m_chooseFromListMode;
+        private bool m_newOrderConfirmed;
         private int m_deliveriesMatrixDeletedLinesCount;
         private bool m_isContentChanged;
         private bool m_enableEditTransportOrder;
@@ -1301,13 +1302,13 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         protected override void OnAddPressed(bool beforeAction)
         {
             base.OnAddPressed(beforeAction);
-            // The answer is not used here. The new empty order is loaded on the after event
-            // whatever the user chose.
+            // The new empty order is loaded on the after event only when the user did not cancel
+            // the warning.
             if (beforeAction)
             {
-                CheckIfChangesWillBeLostAndShowMessage();
+                m_newOrderConfirmed = CheckIfChangesWillBeLostAndShowMessage();
             }
-            else
+            else if (m_newOrderConfirmed)
             {
                 NewTransportOrder(true);
             }
@@ -2042,7 +2043,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         /// <summary>
         /// Switches between the order view and the results list. The list matrix, the search box
         /// and its label, and the choose button are shown opposite to everything else. The cancel
-        /// button and the hidden dummy field are never changed.
+        /// button, the hidden dummy field and the hidden invoice entry field are never changed.
         /// </summary>
         private void SwitchVisibilityOfControls(bool visible)
         {
@@ -2062,6 +2063,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     case "2":
                         break;
                     case "TORDENIA_9999":
+                    case "PMXC_011":
                         break;
                     default:
                         control.Visible = visible;
@@ -2130,13 +2132,15 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 
         /// <summary>
         /// In list mode, cancel only goes back to the order view and keeps the form open. The
-        /// clicked button is recorded so that closing by cancel does not ask to save.
+        /// clicked button is recorded so that closing by cancel does not ask to save; in list mode
+        /// it is cleared again, as the form stays open.
         /// </summary>
         private void m_cancelButton_Click(object sender, SboButtonEventArgs e)
         {
             m_lastButtonClicked = ((SboButton)sender).UniqueID;
             if (m_chooseFromListMode)
             {
+                m_lastButtonClicked = null;
                 m_chooseFromListMode = false;
                 SwitchVisibilityOfControls(true);
                 e.Cancel = true;
@@ -2281,8 +2285,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 
         /// <summary>
         /// Asks to save only when there are changes and the form is not being closed with cancel.
-        /// Choosing Yes sets Cancel to the result of the save. In list mode, closing returns to the
-        /// order view.
+        /// Choosing Yes keeps the form open when the save fails. In list mode, closing returns to
+        /// the order view.
         /// </summary>
         protected override void OnFormClose(SboForm sender, CancelEventArgs e)
         {
@@ -2294,7 +2298,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     case DialogResult.Yes:
                         try
                         {
-                            e.Cancel = AddUpdate();
+                            e.Cancel = !AddUpdate();
                         }
                         catch(Exception ex)
                         {
