@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in for the ERP's company database server: a PostgreSQL cluster in a folder of its own on
 # 127.0.0.1:54329, holding the company database SBODemo_US_182 with the ERP's tables (erp.sql), the
-# warehouse product's tables and views (001_FensanixSboLogex/src/Data/Scripts) and demo data.
+# warehouse product's tables and views (src/Fensanix.Sbo.Logex.Data/Scripts) and demo data.
 # Programs reach it through FENSANIX_DB_SERVER=127.0.0.1:54329 (COMPANYDB_DIR and COMPANYDB_PORT
 # place a second cluster elsewhere).
 #   companydb.sh start        create the cluster if needed, start it, create the company if missing
@@ -25,7 +25,7 @@ company() { "$bin/psql" -h 127.0.0.1 -p $port -U sa -d $db -v ON_ERROR_STOP=1 -q
 
 create_company() {
     admin "CREATE DATABASE \\\"$db\\\" OWNER sa"
-    for script in "$here/erp.sql" "$root/001_FensanixSboLogex/src/Data/Scripts/Warehouse.sql" "$here/demo.sql"; do
+    for script in "$here/erp.sql" "$root/src/Fensanix.Sbo.Logex.Data/Scripts/Warehouse.sql" "$here/demo.sql"; do
         company -f "$script"
     done
 }
