@@ -9,6 +9,7 @@ using Fensanix.Foundation.SboGui;
 using Fensanix.Foundation.SboGui.Forms;
 using Fensanix.Foundation.SboGui.Utilities;
 using Fensanix.Foundation.Utilities;
+using Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Definitions;
 using Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms;
 
 namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin
@@ -49,7 +50,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin
             // menu ID falls through and does nothing here.
             switch (e.MenuUID)
             {
-                case "RB_00001":
+                case TordeniaMenuUIDEvdeDex.TRANSPORT_ORDER:
                 {
                     // Each form gets a fresh unique ID, so repeated clicks open separate instances
                     // instead of clashing with an open one.
@@ -58,7 +59,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin
                     break;
                 }
 
-                case "RB_00002":
+                case TordeniaMenuUIDEvdeDex.OPEN_SALES_ORDERS:
                 {
                     RbOpenSalesOrderForm form = new RbOpenSalesOrderForm(AddOn, SboApplicationHelper.GetUniqueID(), null);
                     AddOn.AddUserForm(form);
@@ -94,11 +95,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin
                 s_log.ErrorFormat("Load image failed. Path: '{0}'", Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Resources\\Fensanix.jpg"));
             }
 
-            SboApplicationHelper.AddMenuItem(application, rootMenu, "RB_00001", 
+            SboApplicationHelper.AddMenuItem(application, rootMenu, TordeniaMenuUIDEvdeDex.TRANSPORT_ORDER, 
                 LocalizerHelper.GetMessage(this.AddOn.ScreenLocalizer, "Logex.EvdeDex.AddOn.Menu.TransportOrderForm"),
                 SAPbouiCOM.BoMenuType.mt_STRING);
 
-            SboApplicationHelper.AddMenuItem(application, rootMenu, "RB_00002", 
+            SboApplicationHelper.AddMenuItem(application, rootMenu, TordeniaMenuUIDEvdeDex.OPEN_SALES_ORDERS, 
                 LocalizerHelper.GetMessage(this.AddOn.ScreenLocalizer, "Logex.EvdeDex.AddOn.Menu.OpenSalesOrderForm"),
                 SAPbouiCOM.BoMenuType.mt_STRING);
         }

@@ -13,6 +13,7 @@ using Fensanix.Foundation.SboGui.Controls.Grid;
 using Fensanix.Foundation.SboGui.Data;
 using Fensanix.Foundation.SboGui.Utilities;
 using Fensanix.Sbo.Logex.AddOn;
+using Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Definitions;
 using Fensanix.Sbo.Logex.AddOn.Forms;
 using Fensanix.Sbo.Logex.AddOn.Utilities;
 using Fensanix.Sbo.Logex.Data.Providers;
@@ -29,7 +30,7 @@ using System.Windows.Forms;
 
 namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 {
-    [SboForm(SboFormLoadType.OnceOnStartup, "RB_00002", "RB_00002", SBOResourceFileName = "Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms.Srf.TordeniaOpenSalesOrderForm.srf")]
+    [SboForm(SboFormLoadType.OnceOnStartup, TordeniaFormTypeEvdeDex.OPEN_SALES_ORDERS, TordeniaMenuUIDEvdeDex.OPEN_SALES_ORDERS, SBOResourceFileName = "Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms.Srf.TordeniaOpenSalesOrderForm.srf")]
     public class RbOpenSalesOrderForm : SboForm
     {
         #region Definitions
@@ -242,17 +243,16 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     {
                         Collection<int> listPickListEntries = new Collection<int>();
                         string loadDock = null;
-                        bool isGroupOrders = true;
+                        bool isProposalPerOrder = true;
                         using (var dbConn = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Internal))
                         {
                             TordeniaPickListProposalProvider provider = new TordeniaPickListProposalProvider(dbConn);
-                            // The flag holds the inverse of IsGroupOrders. When the provider
-                            // reports grouping off, each order gets its own proposal run and
-                            // transaction. Otherwise all selected orders go through one call in
-                            // one transaction.
-                            isGroupOrders = !provider.IsGroupOrders();
+                            // When the provider reports grouping off, each order gets its own
+                            // proposal run and transaction. Otherwise all selected orders go
+                            // through one call in one transaction.
+                            isProposalPerOrder = !provider.IsGroupOrders();
                         }
-                        if (isGroupOrders)
+                        if (isProposalPerOrder)
                         {
                             using (var dbConn = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Internal))
                             {
@@ -402,13 +402,13 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             string queryAllSalesDocumentsNoProposalsMade =
                                 SboCommands.GetAllSalesDocumentsNoProposalsMade(generateDocumentRefs, CultureInfo.CurrentCulture);
                             bool bDocumentsFound = false;
-                            TordeniaSalesNoProposalsMadeForm ooNoProposalsMadeForm = new TordeniaSalesNoProposalsMadeForm(Parent, SboApplicationHelper.GetUniqueID(), this);
+                            TordeniaSalesNoProposalsMadeForm noProposalsMadeForm = new TordeniaSalesNoProposalsMadeForm(Parent, SboApplicationHelper.GetUniqueID(), this);
                             using (ISboRecordset recordSet = commandProvider.RunQuery(queryAllSalesDocumentsNoProposalsMade))
                             {
                                 if (recordSet.RecordCount > 0)
                                 {
                                     bDocumentsFound = true;
-                                    ooNoProposalsMadeForm.SalesHeaders = SboRecordsetHelper.ConvertRecordsetToDataSet(s_log, recordSet).Tables[0];
+                                    noProposalsMadeForm.SalesHeaders = SboRecordsetHelper.ConvertRecordsetToDataSet(s_log, recordSet).Tables[0];
                                 }
                             }
 
@@ -420,14 +420,14 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                                 if (recordSet.RecordCount > 0)
                                 {
                                     bDocumentsFound = true;
-                                    ooNoProposalsMadeForm.SalesLines = SboRecordsetHelper.ConvertRecordsetToDataSet(s_log, recordSet).Tables[0];
+                                    noProposalsMadeForm.SalesLines = SboRecordsetHelper.ConvertRecordsetToDataSet(s_log, recordSet).Tables[0];
                                 }
                             }
                             // The report form is created in any case, but it is shown only when at
                             // least one of the two queries returned rows.
                             if(bDocumentsFound)
                             {
-                                Parent.AddUserForm(ooNoProposalsMadeForm);
+                                Parent.AddUserForm(noProposalsMadeForm);
                             }
                         }
 
@@ -542,7 +542,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 switch (column.UniqueID)
                 {
                     case "DocEntry":
-                        ((SboGridEditTextColumn)(object)column).LinkedObjectType = SboBusinessObjectTypeHelper.BusinessObjectTypeAsString(SboBusinessObjectType.SalesOrder);
+                        ((SboGridEditTextColumn)column).LinkedObjectType = SboBusinessObjectTypeHelper.BusinessObjectTypeAsString(SboBusinessObjectType.SalesOrder);
                         break;
 
                     case "ObjType":
@@ -551,10 +551,10 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         // that is cast to below.
                         column.InternalSboColumnObject.Type = BoGridColumnType.gct_ComboBox;
                         column = grid.Columns[i];
-                        ((SboGridComboBoxColumn)(object)column).DisplayValidValueDescription = true;
-                        ((SboGridComboBoxColumn)(object)column).ValidValues.AddLocalizedDescription(
+                        ((SboGridComboBoxColumn)column).DisplayValidValueDescription = true;
+                        ((SboGridComboBoxColumn)column).ValidValues.AddLocalizedDescription(
                             ((long)SboBusinessObjectType.SalesOrder).ToString(), string.Format(@"SboObjectType.{0}", (long)SboBusinessObjectType.SalesOrder), Parent.ScreenLocalizer);
-                        ((SboGridComboBoxColumn)(object)column).ValidValues.AddLocalizedDescription(
+                        ((SboGridComboBoxColumn)column).ValidValues.AddLocalizedDescription(
                         ((long)SboBusinessObjectType.Invoice).ToString(), string.Format(@"SboObjectType.{0}", (long)SboBusinessObjectType.Invoice), Parent.ScreenLocalizer);
                         break;
                     case "DocDueDate":
@@ -582,7 +582,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 {
                     // The data table is 0-based in both row and column, while SetCellFontStyle
                     // below is 1-based in both, hence row + 1 there.
-                    object objValue = dataTable.Rows[row][(m_docDueDateColIndex - 1)];
+                    object objValue = dataTable.Rows[row][m_docDueDateColIndex - 1];
                     if (objValue != null)
                     {
                         // The dates are compared as strings in the current culture. A due date

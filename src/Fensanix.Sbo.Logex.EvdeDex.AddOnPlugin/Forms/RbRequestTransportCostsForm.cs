@@ -21,11 +21,12 @@ using Fensanix.Foundation.SboGui.Controls;
 using Fensanix.Foundation.SboGui.Controls.Attributes;
 using Fensanix.Foundation.SboGui.Controls.Grid;
 using Fensanix.Foundation.SboGui.Data;
+using Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Definitions;
 using Fensanix.Sbo.Logex.EvdeDex.DataObjects;
 
 namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 {
-    [SboForm(SboFormLoadType.FromXml, "RB_00001", "RB_00001")]
+    [SboForm(SboFormLoadType.FromXml, TordeniaFormTypeEvdeDex.TRANSPORT_ORDER, TordeniaMenuUIDEvdeDex.TRANSPORT_ORDER)]
     public class RbRequestTransportCostsForm : SboForm
     {
         private static readonly ILog s_log = LogProvider.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -52,7 +53,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             base.Initialize();
             LocalizationKey = "Logex.AddOn.RbRequestTransportCostsForm";
             Title = "Transporter selection form";
-            Location = new System.Drawing.Point(400, 100);
+            Location = new Point(400, 100);
 
             m_resultDataTable = DataTables.Add(Definitions.DATA_TABLE_ID);
             m_resultGrid = Controls.Add<SboGrid>(Definitions.DATA_GRID_ID);
@@ -162,17 +163,17 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 byte[] dataByte = new UTF8Encoding().GetBytes(data);
                 request.ContentLength = dataByte.Length;
 
-                s_log.Info($"Try to connect to the webservice.");
+                s_log.Info("Try to connect to the webservice.");
 
                 using (Stream requestStream = request.GetRequestStream())
                 {
-                    s_log.Info($"Try to send data to the webservice.");
+                    s_log.Info("Try to send data to the webservice.");
                     requestStream.Write(dataByte, 0, dataByte.Length);
                 }
             }
             catch (Exception ex)
             {
-                s_log.Info($"Error during post call", ex);
+                s_log.Info("Error during post call", ex);
                 throw;
             }
 
@@ -182,11 +183,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 // Freezer in LoadFormData is released before the grid is filled, and
                 // ProcessResponse runs on a thread-pool thread. The surrounding try block does not
                 // catch what is thrown there, so the lambda catches it itself.
-                request.BeginGetResponse(x =>
+                request.BeginGetResponse(asyncResult =>
                 {
                     try
                     {
-                        using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(x))
+                        using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asyncResult))
                         {
                             if (callback != null)
                             {
@@ -197,13 +198,13 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     }
                     catch (Exception ex)
                     {
-                        s_log.Debug($"Error during response call", ex);
+                        s_log.Debug("Error during response call", ex);
                     }
                 }, null);
             }
             catch (Exception ex)
             {
-                s_log.Debug($"Error during request call", ex);
+                s_log.Debug("Error during request call", ex);
             }
         }
 
@@ -221,7 +222,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 {
                     using (TordeniaDbConnection dbConn = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.ReadOnly))
                     {
-                        s_log.Info($"Check if there is a valid transport order.");
+                        s_log.Info("Check if there is a valid transport order.");
 
                         // TOP 1 means at most one row is read, so the count logged below is never
                         // higher than 1.
@@ -252,7 +253,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     transaction.Complete();
                 }
                 MemoryStream mem = new MemoryStream();
-                (new DataContractJsonSerializer(typeof(RequestTransportCosts))).WriteObject(mem, requestData);
+                new DataContractJsonSerializer(typeof(RequestTransportCosts)).WriteObject(mem, requestData);
                 // The serializer writes UTF-8, and the same encoding is used again in
                 // GetPOSTResponse when the body is sent.
                 return Encoding.UTF8.GetString(mem.ToArray());
@@ -354,12 +355,12 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             return commandText.ToString();
         }
 
-        private static string GetQueryGetTransporterCardCode(string name, TordeniaDbConnection dbConn)
+        private static string GetQueryGetTransporterCardCode(string transporterCode, TordeniaDbConnection dbConn)
         {
             StringBuilder commandText = new StringBuilder();
             // A carrier code is matched against the business partner field U_TORDENIA_RB_TRCD. If there
             // are several matches, the caller takes the first row returned.
-            commandText.AppendFormat("SELECT {0} FROM {1} WHERE {2} = {3}", SqlCommandHelper.EscapeTableColumnName("OCRD", "CardCode"), SqlCommandHelper.EscapeTableName("OCRD"), SqlCommandHelper.EscapeColumnName("U_TORDENIA_RB_TRCD"), SqlCommandHelper.FormatColumnValue(name, dbConn.DbCultureInfo));
+            commandText.AppendFormat("SELECT {0} FROM {1} WHERE {2} = {3}", SqlCommandHelper.EscapeTableColumnName("OCRD", "CardCode"), SqlCommandHelper.EscapeTableName("OCRD"), SqlCommandHelper.EscapeColumnName("U_TORDENIA_RB_TRCD"), SqlCommandHelper.FormatColumnValue(transporterCode, dbConn.DbCultureInfo));
             return commandText.ToString();
         }
 

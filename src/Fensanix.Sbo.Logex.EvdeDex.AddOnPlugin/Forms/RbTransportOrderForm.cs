@@ -19,8 +19,11 @@ using Fensanix.Foundation.SboGui.Controls.Matrix;
 using Fensanix.Foundation.SboGui.Data;
 using Fensanix.Foundation.SboGui.Utilities;
 using Fensanix.Sbo.Logex.AddOn.Forms;
+using Fensanix.Sbo.Logex.Data.BusinessObjects.Definitions.Tables;
 using Fensanix.Sbo.Logex.Data.DataObjects;
+using Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Definitions;
 using Fensanix.Sbo.Logex.EvdeDex.BusinessObjects;
+using Fensanix.Sbo.Logex.EvdeDex.BusinessObjects.Definitions;
 using Fensanix.Sbo.Logex.EvdeDex.BusinessObjects.Convertors;
 using Fensanix.Sbo.Logex.EvdeDex.DataObjects;
 using Fensanix.Sbo.Logex.EvdeDex.Providers;
@@ -36,7 +39,7 @@ using System.Windows.Forms;
 
 namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 {
-    [SboForm(SboFormLoadType.FromXml, "RB_00001", "RB_00001")]
+    [SboForm(SboFormLoadType.FromXml, TordeniaFormTypeEvdeDex.TRANSPORT_ORDER, TordeniaMenuUIDEvdeDex.TRANSPORT_ORDER)]
     internal partial class RbTransportOrderForm : SboForm
     {
         #region Fields
@@ -179,50 +182,50 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             // The dummy field sits off screen. It is changed only to make the form register a
             // change.
             m_dummy.Location = new System.Drawing.Point(-110, -10);
-            m_invoiceDataSource = UserDataSources.Add(@"PMXDS_11", SboUserDataSourceDataType.dt_SHORT_TEXT);
-            m_invoiceDocNumDataSource = UserDataSources.Add(@"PMXDS_24", SboUserDataSourceDataType.dt_SHORT_TEXT);
-            m_transporterDataSource = UserDataSources.Add(@"PMXDS_01", SboUserDataSourceDataType.dt_LONG_TEXT);
-            UserDataSources.Add(@"PMXDS_18", SboUserDataSourceDataType.dt_DATE);
-            UserDataSources.Add(@"PMXDS_05", SboUserDataSourceDataType.dt_PRICE);
-            UserDataSources.Add(@"PMXDS_06", SboUserDataSourceDataType.dt_PRICE);
-            UserDataSources.Add(@"PMXDS_07", SboUserDataSourceDataType.dt_PRICE);
-            UserDataSources.Add(@"PMXDS_08", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_13", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_23", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_14", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_15", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_20", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_21", SboUserDataSourceDataType.dt_QUANTITY);
-            UserDataSources.Add(@"PMXDS_22", SboUserDataSourceDataType.dt_QUANTITY);
+            m_invoiceDataSource = UserDataSources.Add(Definitions.INVOICE_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_SHORT_TEXT);
+            m_invoiceDocNumDataSource = UserDataSources.Add(Definitions.INVOICE_DOCNUM_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_SHORT_TEXT);
+            m_transporterDataSource = UserDataSources.Add(Definitions.TRANSPORTER_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_LONG_TEXT);
+            UserDataSources.Add(Definitions.LOAD_DATE_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_DATE);
+            UserDataSources.Add(Definitions.TOTAL_VOLUME_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_PRICE);
+            UserDataSources.Add(Definitions.TOTAL_WEIGHT_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_PRICE);
+            UserDataSources.Add(Definitions.LOADING_LENGTH_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_PRICE);
+            UserDataSources.Add(Definitions.ESTIMATED_COST_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.DIESEL_TAX_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.AMOUNT_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.INSURANCE_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.EXTRA_COSTS_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.VERTOLLING_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.DELIVERY_TO_ISLAND_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
+            UserDataSources.Add(Definitions.CASH_ON_DELIVERY_DATA_SOURCE_ID, SboUserDataSourceDataType.dt_QUANTITY);
             m_okButton = Controls.Add<SboButton>(Definitions.OK_BUTTON_ID);
             m_okButton.Location = new System.Drawing.Point(5, Size.Height - 60);
-            m_okButton.Size = new System.Drawing.Size(65, 19);
+            m_okButton.Size = new System.Drawing.Size(65, Definitions.BUTTON_HEIGHT);
             m_okButton.Click += m_okButton_Click;
             DefButton = Definitions.OK_BUTTON_ID;
             m_cancelButton = Controls.Add<SboButton>(Definitions.CANCEL_BUTTON_ID);
             m_cancelButton.Location = new System.Drawing.Point(110, m_okButton.Top);
-            m_cancelButton.Size = new System.Drawing.Size(65, 19);
+            m_cancelButton.Size = new System.Drawing.Size(65, Definitions.BUTTON_HEIGHT);
             m_cancelButton.Click += m_cancelButton_Click;
             m_calculateTransportCostsButton = Controls.Add<SboButton>(Definitions.CALCULATE_TRANSPORT_COSTS_BUTTON_ID);
             m_calculateTransportCostsButton.Location = new System.Drawing.Point(Width - 170, m_okButton.Top);
-            m_calculateTransportCostsButton.Size = new System.Drawing.Size(150, 19);
+            m_calculateTransportCostsButton.Size = new System.Drawing.Size(150, Definitions.BUTTON_HEIGHT);
             m_calculateTransportCostsButton.Click += m_calculateTransportCostsButton_Click;
             m_calculateTransportCostsButton.Caption = @"Calculate Transport Costs";
             m_calculateTransportCostsButton.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.BtnCalculateTransportCosts";
             m_printTransportOrderButton = Controls.Add<SboButton>(Definitions.PRINT_TRANSPORT_ORDER_BUTTON_ID);
             m_printTransportOrderButton.Location = new System.Drawing.Point(Width - 325, m_okButton.Top);
-            m_printTransportOrderButton.Size = new System.Drawing.Size(150, 19);
+            m_printTransportOrderButton.Size = new System.Drawing.Size(150, Definitions.BUTTON_HEIGHT);
             m_printTransportOrderButton.LinkTo = Definitions.CALCULATE_TRANSPORT_COSTS_BUTTON_ID;
             m_printTransportOrderButton.Click += m_printTransportOrderButton_Click;
             m_printTransportOrderButton.Caption = @"Print Transport Order";
             m_printTransportOrderButton.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.BtnPrintTransportOrder";
-            m_transporterChooseFromList = ChooseFromLists.Add(@"PMXCL_91", SboBusinessObjectType.cfl_BUSINESS_PARTNERS, false);
+            m_transporterChooseFromList = ChooseFromLists.Add(Definitions.TRANSPORTER_CHOOSE_FROM_LIST_ID, SboBusinessObjectType.cfl_BUSINESS_PARTNERS, false);
             // Only business partners with the transporter field filled in are offered.
             m_transporterChooseFromList.Conditions.Add(@"U_TORDENIA_RB_TRCD", SboConditionOperation.co_NOT_NULL, null, SboConditionReleationship.cr_AND);
             m_transporterChooseFromList.Conditions.Add(@"U_TORDENIA_RB_TRCD", SboConditionOperation.co_NOT_EQUAL, string.Empty);
             m_transporterEditText = Controls.Add<SboEditText>(Definitions.TRANSPORTER_EDIT_TEXT_ID);
             m_transporterEditText.Location = new System.Drawing.Point(Definitions.LEFT_EDIT, controlPositionY);
-            m_transporterEditText.Size = new System.Drawing.Size(100, 14);
+            m_transporterEditText.Size = new System.Drawing.Size(Definitions.EDIT_WIDTH, 14);
             m_transporterEditText.LinkTo = Definitions.TRANSPORTER_STATIC_TEXT_ID;
             m_transporterEditText.AffectsFormMode = true;
             m_transporterEditText.Enabled = false;
@@ -230,8 +233,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_transporterEditText.SetChooseFromList(Definitions.TRANSPORTER_CHOOSE_FROM_LIST_ID, @"CardCode");
             m_transporterEditText.ChooseFromList += m_transporterEditText_ChooseFromList;
             m_transporterStaticText = Controls.Add<SboStaticText>(Definitions.TRANSPORTER_STATIC_TEXT_ID);
-            m_transporterStaticText.Location = new System.Drawing.Point(5, controlPositionY);
-            m_transporterStaticText.Size = new System.Drawing.Size(100, 14);
+            m_transporterStaticText.Location = new System.Drawing.Point(Definitions.LEFT_STATIC, controlPositionY);
+            m_transporterStaticText.Size = new System.Drawing.Size(Definitions.STATIC_WIDTH, 14);
             m_transporterStaticText.LinkTo = Definitions.TRANSPORTER_EDIT_TEXT_ID;
             m_transporterStaticText.Caption = @"Transporter";
             m_transporterStaticText.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.LblTransporter";
@@ -243,14 +246,14 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_transporterLinkedButton.Enabled = true;
             m_docEntryEditText = Controls.Add<SboEditText>(Definitions.DOCENTRY_EDIT_TEXT_ID);
             m_docEntryEditText.Location = new System.Drawing.Point(rightStartPoint + Definitions.OFFSET_EDIT, controlPositionY);
-            m_docEntryEditText.Size = new System.Drawing.Size(100, 14);
+            m_docEntryEditText.Size = new System.Drawing.Size(Definitions.EDIT_WIDTH, 14);
             m_docEntryEditText.LinkTo = Definitions.DOCENTRY_STATIC_TEXT_ID;
             m_docEntryEditText.AffectsFormMode = true;
             m_docEntryEditText.Enabled = false;
             m_docEntryEditText.Validate += m_integerEditText_Validate;
             m_docEntryStaticText = Controls.Add<SboStaticText>(Definitions.DOCENTRY_STATIC_TEXT_ID);
             m_docEntryStaticText.Location = new System.Drawing.Point(rightStartPoint, controlPositionY);
-            m_docEntryStaticText.Size = new System.Drawing.Size(100, 14);
+            m_docEntryStaticText.Size = new System.Drawing.Size(Definitions.STATIC_WIDTH, 14);
             m_docEntryStaticText.LinkTo = Definitions.DOCENTRY_EDIT_TEXT_ID;
             m_docEntryStaticText.Caption = @"Number";
             m_docEntryStaticText.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.LblNumber";
@@ -342,7 +345,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_totalVolumeStaticText.LinkTo = Definitions.TOTAL_VOLUME_EDIT_TEXT_ID;
             m_totalVolumeStaticText.Caption = @"Total volume";
             m_totalVolumeStaticText.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.LblTotalVolume";
-            m_invoiceChooseFromList = ChooseFromLists.Add(@"PMXCL_92", SboBusinessObjectType.cfl_PURCHASE_INVOICES, false);
+            m_invoiceChooseFromList = ChooseFromLists.Add(Definitions.INVOICE_CHOOSE_FROM_LIST_ID, SboBusinessObjectType.cfl_PURCHASE_INVOICES, false);
             // Only open invoices not yet linked to a transport order are offered. The CardCode
             // condition is changed before each opening.
             m_invoiceChooseFromList.Conditions.Add(@"DocStatus", SboConditionOperation.co_EQUAL, @"O", SboConditionReleationship.cr_AND);
@@ -577,8 +580,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_smallVechileStaticText.LinkTo = Definitions.SMALL_VECHILE_COMBO_BOX_ID;
             m_smallVechileStaticText.Caption = @"Small vehicle";
             m_smallVechileStaticText.LocalizationKey = @"Logex.AddOn.RbTransportOrderForm.LblSmallVehicle";
-            m_smallVechileComboBox.ValidValues.AddLocalizedDescription(@"Y", "Logex.AddOn.Boolean.Yes", (Localizer)Parent.ScreenLocalizer, "Yes");
-            m_smallVechileComboBox.ValidValues.AddLocalizedDescription(@"N", "Logex.AddOn.Boolean.No", (Localizer)Parent.ScreenLocalizer, "No");
+            m_smallVechileComboBox.ValidValues.AddLocalizedDescription(@"Y", "Logex.AddOn.Boolean.Yes", Parent.ScreenLocalizer, "Yes");
+            m_smallVechileComboBox.ValidValues.AddLocalizedDescription(@"N", "Logex.AddOn.Boolean.No", Parent.ScreenLocalizer, "No");
             controlPositionY += 3 * Definitions.NEXT_CONTROL_HEIGHT;
             m_deliveriesDataTable = DataTables.Add(Definitions.DELIVERIES_DATA_TABLE_ID);
             m_deliveriesMatrix = Controls.Add<SboMatrix>(Definitions.DELIVERIES_MATRIX_ID);
@@ -604,18 +607,18 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_deliveriesMatrixDocumentTypeColumn.Editable = false;
             m_deliveriesMatrixDocumentTypeColumn.RightJustified = false;
             m_deliveriesMatrixDocumentTypeColumn.DisplayValidValueDescription = true;
-            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"15", "SboObjectType.15", (Localizer)Parent.ScreenLocalizer, "Sales delivery");
-            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"67", "SboObjectType.67", (Localizer)Parent.ScreenLocalizer, "Warehouse transfer");
-            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"234000031", "SboObjectType.234000031", (Localizer)Parent.ScreenLocalizer, "Sales return request");
-            m_deliveriesMatrixDeliveryNoteChooseFromList = ChooseFromLists.Add(@"PMXCL_93", SboBusinessObjectType.cfl_DELIVERY_NOTES, false);
+            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"15", "SboObjectType.15", Parent.ScreenLocalizer, "Sales delivery");
+            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"67", "SboObjectType.67", Parent.ScreenLocalizer, "Warehouse transfer");
+            m_deliveriesMatrixDocumentTypeColumn.ValidValues.AddLocalizedDescription(@"234000031", "SboObjectType.234000031", Parent.ScreenLocalizer, "Sales return request");
+            m_deliveriesMatrixDeliveryNoteChooseFromList = ChooseFromLists.Add(Definitions.DELIVERY_NOTE_CHOOSE_FROM_LIST_ID, SboBusinessObjectType.cfl_DELIVERY_NOTES, false);
             // Only open documents not yet linked to a transport order can be selected, and the
             // same rule applies to all three document types.
             m_deliveriesMatrixDeliveryNoteChooseFromList.Conditions.Add(@"U_TORDENIA_RB_TROR", SboConditionOperation.co_IS_NULL, null, SboConditionReleationship.cr_AND);
             m_deliveriesMatrixDeliveryNoteChooseFromList.Conditions.Add(@"DocStatus", SboConditionOperation.co_EQUAL, @"O");
-            m_deliveriesMatrixWhsTransferChooseFromList = ChooseFromLists.Add(@"PMXCL_94", SboBusinessObjectType.cfl_INVENTORY_TRANSFERS, false);
+            m_deliveriesMatrixWhsTransferChooseFromList = ChooseFromLists.Add(Definitions.WHS_TRANSFER_CHOOSE_FROM_LIST_ID, SboBusinessObjectType.cfl_INVENTORY_TRANSFERS, false);
             m_deliveriesMatrixWhsTransferChooseFromList.Conditions.Add(@"U_TORDENIA_RB_TROR", SboConditionOperation.co_IS_NULL, null, SboConditionReleationship.cr_AND);
             m_deliveriesMatrixWhsTransferChooseFromList.Conditions.Add(@"DocStatus", SboConditionOperation.co_EQUAL, @"O");
-            m_deliveriesMatrixSalesRetReqChooseFromList = ChooseFromLists.Add(@"PMXCL_95", SboBusinessObjectType.cfl_RETURN_REQUEST, false);
+            m_deliveriesMatrixSalesRetReqChooseFromList = ChooseFromLists.Add(Definitions.SALES_RETURN_REQUEST_CHOOSE_FROM_LIST_ID, SboBusinessObjectType.cfl_RETURN_REQUEST, false);
             m_deliveriesMatrixSalesRetReqChooseFromList.Conditions.Add(@"U_TORDENIA_RB_TROR", SboConditionOperation.co_IS_NULL, null, SboConditionReleationship.cr_AND);
             m_deliveriesMatrixSalesRetReqChooseFromList.Conditions.Add(@"DocStatus", SboConditionOperation.co_EQUAL, @"O");
             m_deliveriesMatrixDocEntryColumn = m_deliveriesMatrix.Columns.Add<SboMatrixLinkedButtonColumn>(Definitions.DELIVERIES_MATRIX_DOCENTRY_COLUMN_ID);
@@ -743,9 +746,9 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         private void SetTransportStatusComboBoxValidValues(string setValue)
         {
             m_transportStatusComboBox.Clear();
-            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"U", "TordeniaTransportStatusRB.U", (Localizer)Parent.ScreenLocalizer, "Unknown");
-            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"N", "TordeniaTransportStatusRB.N", (Localizer)Parent.ScreenLocalizer, "Not picked");
-            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"P", "TordeniaTransportStatusRB.P", (Localizer)Parent.ScreenLocalizer, "Picked up");
+            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"U", "TordeniaTransportStatusRB.U", Parent.ScreenLocalizer, "Unknown");
+            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"N", "TordeniaTransportStatusRB.N", Parent.ScreenLocalizer, "Not picked");
+            m_transportStatusComboBox.ValidValues.AddLocalizedDescription(@"P", "TordeniaTransportStatusRB.P", Parent.ScreenLocalizer, "Picked up");
             if (!string.IsNullOrWhiteSpace(setValue))
             {
                 m_transportStatusComboBox.SetSelection(setValue);
@@ -755,8 +758,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         private void SetDocStatusComboBoxValidValues(string setValue)
         {
             m_statusComboBox.Clear();
-            m_statusComboBox.ValidValues.AddLocalizedDescription('O'.ToString(), "TordeniaDocumentStatus.O", (Localizer)Parent.ScreenLocalizer, "Open");
-            m_statusComboBox.ValidValues.AddLocalizedDescription('C'.ToString(), "TordeniaDocumentStatus.C", (Localizer)Parent.ScreenLocalizer, "Closed");
+            m_statusComboBox.ValidValues.AddLocalizedDescription(@"O", "TordeniaDocumentStatus.O", Parent.ScreenLocalizer, "Open");
+            m_statusComboBox.ValidValues.AddLocalizedDescription(@"C", "TordeniaDocumentStatus.C", Parent.ScreenLocalizer, "Closed");
             if (!string.IsNullOrWhiteSpace(setValue))
             {
                 m_statusComboBox.SetSelection(setValue);
@@ -802,16 +805,16 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 using (new Freezer(this))
                 using (TordeniaDbConnection connection = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Sbo))
                 {
-                    var docRefs = new System.Collections.Generic.List<DocumentRef>();
+                    var docRefs = new List<DocumentRef>();
                     foreach(SboDataTableRow row in m_deliveriesDataTable.Rows)
                     {
                         int baseEntry;
                         // Only rows that already hold a positive document entry count toward the
                         // totals. The trailing blank row, and rows that were just cleared, are
                         // skipped.
-                        if (int.TryParse((string)row[@"BaseEntry"], out baseEntry) && baseEntry > 0)
+                        if (int.TryParse((string)row[Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID], out baseEntry) && baseEntry > 0)
                         {
-                            docRefs.Add(new DocumentRef((string)row[@"BaseType"], baseEntry));
+                            docRefs.Add(new DocumentRef((string)row[Definitions.DELIVERIES_DATA_TABLE_DOCUMENT_TYPE_COLUMN_ID], baseEntry));
                         }
                     }
                     // With no documents linked, the totals are reset to zero rather than left
@@ -825,8 +828,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         m_shipToAddressMultiLineEditText.Value = info.ShipToAddress;
                     }
                     else
-                    // Reset values until the transport order is saved or the base type/entry are supplied.
                     {
+                        // Reset values until the transport order is saved or the base type/entry are supplied.
                         m_totalVolumeEditText.Value = @"0";
                         m_totalWeightEditText.Value = @"0";
                         m_loadingLengthEditText.Value = @"0";
@@ -923,7 +926,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         private void m_integerEditText_Validate(object sender, ItemEventArgs e)
         {
             int value;
-            if (e.BeforeAction && !string.IsNullOrEmpty(((SboEditText)sender).Value) && !int.TryParse(((SboEditText)sender).Value, NumberStyles.Integer, ((TordeniaDbConnection)Parent.SboConnection).DbCultureInfo, out value))
+            if (e.BeforeAction && !string.IsNullOrEmpty(((SboEditText)sender).Value) && !int.TryParse(((SboEditText)sender).Value, NumberStyles.Integer, Parent.SboConnection.DbCultureInfo, out value))
             {
                 Parent.SetStatusBarMessageLocalized("Logex.AddOn.Errors.NotNumeric", SboStatusBarMessageTime.bmt_Short, SboStatusBarMessageType.smt_Error);
                 e.ActionSucces = false;
@@ -973,12 +976,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         // Matrix edits are written to the table before the table is searched for
                         // duplicates and then filled.
                         m_deliveriesMatrix.FlushToDataSource();
-                        string value = e.SelectedCodeValue;
                         string baseType = ((SboMatrixComboBoxCell)m_deliveriesMatrix.GetCell(Definitions.DELIVERIES_MATRIX_DOCUMENT_TYPE_COLUMN_ID, e.Row)).Selected.Value;                       
 
                         // The matrix row is 1-based and the table row is 0-based, so e.Row 3 maps
                         // to table index 2.
-                        if (FillDataTableRow(value, baseType, e.Row - 1))
+                        if (FillDataTableRow(e.SelectedCodeValue, baseType, e.Row - 1))
                         {
                             if (FormMode == SboFormMode.fm_OK_MODE) FormMode = SboFormMode.fm_UPDATE_MODE;
                             ContentChanged(true);
@@ -1068,9 +1070,9 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             if (!e.BeforeAction && e.ColumnID == Definitions.DELIVERIES_MATRIX_DOCUMENT_TYPE_COLUMN_ID && ((SboMatrixComboBoxCell)m_deliveriesMatrix.GetCell(Definitions.DELIVERIES_MATRIX_DOCUMENT_TYPE_COLUMN_ID, e.Row)).Selected.Value != (string)m_deliveriesDataTable.GetValue(Definitions.DELIVERIES_DATA_TABLE_DOCUMENT_TYPE_COLUMN_ID, e.Row - 1) && IsValidDocEntry(e.Row))
             {
                 m_deliveriesMatrix.FlushToDataSource();
-                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID, e.Row - 1, @"");
+                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID, e.Row - 1, Definitions.DOCENTRY_FAKE_VALUE);
                 // DocNum is an integer column, so it is reset to 0 instead of an empty string.
-                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCNUM_COLUMN_ID, e.Row - 1, 0);
+                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCNUM_COLUMN_ID, e.Row - 1, Definitions.DOCNUM_FAKE_VALUE);
                 m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DATE_COLUMN_ID, e.Row - 1, @"");
                 m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDCODE_COLUMN_ID, e.Row - 1, @"");
                 m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDNAME_COLUMN_ID, e.Row - 1, @"");
@@ -1129,9 +1131,9 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             if (!e.BeforeAction)
             {
                 int key = e.Key;
-                // Key codes of 48 and above are treated as typed text and trigger a search. Lower
-                // codes are handled as navigation.
-                if (key >= 48)
+                // Key codes from the 0 key upward are treated as typed text and trigger a search.
+                // Lower codes are handled as navigation.
+                if (key >= (int)Keys.D0)
                 {
                     TryToFind();
                     return;
@@ -1140,23 +1142,23 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                 int current = m_chooseFromListMatrix.GetRealSelectedRow(this);
                 switch (key)
                 {
-                    case 40: //down arrow
+                    case (int)Keys.Down:
                         // Stops at the last row. The list rows are numbered from 1.
                         if (current < m_chooseFromListMatrix.RowCount)
                         {
                             m_chooseFromListMatrix.SelectRow(current + 1);
                         }
                         break;
-                    case 38: //up arrow
+                    case (int)Keys.Up:
                         if (current > 1)
                         {
                             m_chooseFromListMatrix.SelectRow(current - 1);
                         }
                         break;
-                    case 36: //home
+                    case (int)Keys.Home:
                         m_chooseFromListMatrix.SelectRow(1);
                         break;
-                    case 35: //end
+                    case (int)Keys.End:
                         m_chooseFromListMatrix.SelectRow(m_chooseFromListMatrix.RowCount);
                         break;
                     default: break;
@@ -1209,7 +1211,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         protected override void OnFirstRecordPressed(bool beforeAction)
         {
             base.OnFirstRecordPressed(beforeAction);
-            Navigate(beforeAction, ((TordeniaDbConnection)Parent.SboConnection).DbTool.GetQueryBuilder(false), false);
+            Navigate(beforeAction, Parent.SboConnection.DbTool.GetQueryBuilder(false), false);
         }
 
         /// <summary>
@@ -1241,7 +1243,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     List<TordeniaTransportOrderRB> toList = new List<TordeniaTransportOrderRB>();
                     // The limit of 1 fetches only the nearest order in the requested direction. If
                     // none exists, the current order stays shown.
-                    Fensanix.Foundation.Data.Sbo.Utilities.TordeniaInternalBusinessObjectHelper.GetBOsByWhereClause(s_log, connection, typeof(TordeniaTransportOrderRB), whereClause.ToString(), queryOrder.ToString(), 1, false, toList);
+                    TordeniaInternalBusinessObjectHelper.GetBOsByWhereClause(s_log, connection, typeof(TordeniaTransportOrderRB), whereClause.ToString(), queryOrder.ToString(), 1, false, toList);
                     if (toList.Count > 0)
                     {
                         LoadFormData(toList[0], false);
@@ -1256,34 +1258,34 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             base.OnPreviousRecordPressed(beforeAction);
             // With no saved current order there is no bound, so this falls back to the last order
             // because desc is true.
-            DbQueryBuilder findOnlyOpenOrders = ((TordeniaDbConnection)Parent.SboConnection).DbTool.GetQueryBuilder(false);
+            DbQueryBuilder whereClause = Parent.SboConnection.DbTool.GetQueryBuilder(false);
             if ((CurrentTransportOrder != null) && (CurrentTransportOrder.DocEntry.HasValue))
             {
                 // Only orders with a lower DocEntry qualify, and the descending sort picks the
                 // closest one. Example: from order 10, with orders 3, 7 and 12 present, order 7 is
                 // loaded.
-                findOnlyOpenOrders = findOnlyOpenOrders.EscTableColumnName(@"TORDENIA_TOHE_RB", @"DocEntry").Lt.Append(SqlCommandHelper.FormatAndEscapeColumnValue(CurrentTransportOrder.DocEntry.Value, ((TordeniaDbConnection)Parent.SboConnection).DbCultureInfo));
+                whereClause = whereClause.EscTableColumnName(@"TORDENIA_TOHE_RB", @"DocEntry").Lt.Append(SqlCommandHelper.FormatAndEscapeColumnValue(CurrentTransportOrder.DocEntry.Value, Parent.SboConnection.DbCultureInfo));
             }
-            Navigate(beforeAction, findOnlyOpenOrders, true);
+            Navigate(beforeAction, whereClause, true);
         }
 
         protected override void OnNextRecordPressed(bool beforeAction)
         {
             base.OnNextRecordPressed(beforeAction);
-            DbQueryBuilder findOnlyOpenOrders = ((TordeniaDbConnection)Parent.SboConnection).DbTool.GetQueryBuilder(false);
+            DbQueryBuilder whereClause = Parent.SboConnection.DbTool.GetQueryBuilder(false);
             if ((CurrentTransportOrder != null) && (CurrentTransportOrder.DocEntry.HasValue))
             {
                 // Only orders with a higher DocEntry qualify, and the ascending sort picks the
                 // closest one.
-                findOnlyOpenOrders = findOnlyOpenOrders.EscTableColumnName(@"TORDENIA_TOHE_RB", @"DocEntry").Gt.Append(SqlCommandHelper.FormatAndEscapeColumnValue(CurrentTransportOrder.DocEntry.Value, ((TordeniaDbConnection)Parent.SboConnection).DbCultureInfo));
+                whereClause = whereClause.EscTableColumnName(@"TORDENIA_TOHE_RB", @"DocEntry").Gt.Append(SqlCommandHelper.FormatAndEscapeColumnValue(CurrentTransportOrder.DocEntry.Value, Parent.SboConnection.DbCultureInfo));
             }
-            Navigate(beforeAction, findOnlyOpenOrders, false);
+            Navigate(beforeAction, whereClause, false);
         }
 
         protected override void OnLastRecordPressed(bool beforeAction)
         {
             base.OnLastRecordPressed(beforeAction);
-            Navigate(beforeAction, ((TordeniaDbConnection)Parent.SboConnection).DbTool.GetQueryBuilder(false), true);
+            Navigate(beforeAction, Parent.SboConnection.DbTool.GetQueryBuilder(false), true);
         }
 
         protected override void OnFindPressed(bool beforeAction)
@@ -1353,12 +1355,12 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         {
             using (new Freezer(this))
             using (TordeniaDbConnection connection = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Sbo))
-            using (TordeniaTransportOrderRB temp = new TordeniaTransportOrderRBProvider(connection).GetNewBO())
+            using (TordeniaTransportOrderRB transportOrder = new TordeniaTransportOrderRBProvider(connection).GetNewBO())
             {
                 FormMode = SboFormMode.fm_ADD_MODE;
                 // The second argument is the find-mode flag, which is why the value is inverted
                 // here.
-                LoadFormData(temp, !isAddMode);
+                LoadFormData(transportOrder, !isAddMode);
                 if (!isAddMode)
                 {
                     FormMode = SboFormMode.fm_FIND_MODE;
@@ -1391,7 +1393,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             if ((m_deliveriesDataTable.Columns.Count > 0) && (m_deliveriesMatrix.RowCount > 0))
             {
                 m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCUMENT_TYPE_COLUMN_ID, m_deliveriesMatrix.RowCount - 1, @"15");
-                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID, m_deliveriesMatrix.RowCount - 1, @"");
+                m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCENTRY_COLUMN_ID, m_deliveriesMatrix.RowCount - 1, Definitions.DOCENTRY_FAKE_VALUE);
                 m_deliveriesMatrixDocEntryColumn.ChooseFromListAlias = @"DocEntry";
             }
         }
@@ -1403,11 +1405,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
         {
             using (new Freezer(this))
             using (TordeniaDbConnection connection = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Sbo))
-            using (TordeniaTransportOrderRB temp = new TordeniaTransportOrderRBProvider(connection).GetBO(docEntry))
+            using (TordeniaTransportOrderRB transportOrder = new TordeniaTransportOrderRBProvider(connection).GetBO(docEntry))
             {
-                if (temp != null)
+                if (transportOrder != null)
                 {
-                    LoadFormData(temp, false);
+                    LoadFormData(transportOrder, false);
                 }
             }
         }
@@ -1454,7 +1456,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             // The query must return DocNum as Int32 and DocDate as DateTime. A
                             // document without a partner or ship-to address returns NULL in the
                             // customer and address fields; those cells are left empty.
-                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCNUM_COLUMN_ID, row, (Int32)dr[@"DocNum"]);
+                            m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DOCNUM_COLUMN_ID, row, (int)dr[@"DocNum"]);
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_DATE_COLUMN_ID, row, (DateTime)dr[@"DocDate"]);
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDCODE_COLUMN_ID, row, dr[@"CardCode"].ToString());
                             m_deliveriesDataTable.SetValue(Definitions.DELIVERIES_DATA_TABLE_CARDNAME_COLUMN_ID, row, dr[@"CardName"].ToString());
@@ -1465,12 +1467,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         }
                     }
                 }
-                return true;
             }
-            else
-            {
-                return true;
-            }
+            return true;
         }
 
         /// <summary>
@@ -1584,8 +1582,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                         // another mode.
                         FormMode = SboFormMode.fm_OK_MODE;
                     }
-                    else
-                        if (!isFindMode)
+                    else if (!isFindMode)
                     {
                         AddAndInitializeNewMatrixRow();
                     }
@@ -1611,7 +1608,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
 
             EnableOrDisableMenu("1281", !isFindMode);
             EnableOrDisableMatrixColumns(!isFindMode && m_enableEditTransportOrder);
-            EnableOrDisableMenu("1282", !(FormMode == SboFormMode.fm_ADD_MODE) || isFindMode);
+            EnableOrDisableMenu("1282", FormMode != SboFormMode.fm_ADD_MODE || isFindMode);
             EnableOrDisableMenu("1304", m_enableEditTransportOrder);
             m_printTransportOrderButton.Enabled = !isFindMode && !enableNewTransportOrder;
             m_calculateTransportCostsButton.Enabled = !isFindMode && !enableNewTransportOrder && m_enableEditTransportOrder;
@@ -1631,7 +1628,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_docEntryEditText.Enabled = isFindMode;
             // && binds tighter than ||, so the status box is enabled in find mode, or for an open
             // order that is not in add mode.
-            m_statusComboBox.Enabled = isFindMode || isTransportOrderOpen && !(FormMode == SboFormMode.fm_ADD_MODE);
+            m_statusComboBox.Enabled = isFindMode || isTransportOrderOpen && FormMode != SboFormMode.fm_ADD_MODE;
             m_loadDateEditText.Enabled = m_enableEditTransportOrder | isFindMode;
             m_secondDeliveryEditText.Enabled = m_enableEditTransportOrder;
             m_vertollingEditText.Enabled = m_enableEditTransportOrder;
@@ -1662,9 +1659,9 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             if (m_transportStatusComboBox.Selected != null)
             {
                 string status = m_transportStatusComboBox.Selected.Value;
-                isUnknown = (status == @"U") && m_enableEditTransportOrder;
-                isNotPicked = (status == @"N") && m_enableEditTransportOrder;
-                isPicked = (status == @"P") && m_enableEditTransportOrder;
+                isUnknown = (status == TordeniaTransportStatusRBColumnValues.Unknown.VALUE) && m_enableEditTransportOrder;
+                isNotPicked = (status == TordeniaTransportStatusRBColumnValues.NotPicked.VALUE) && m_enableEditTransportOrder;
+                isPicked = (status == TordeniaTransportStatusRBColumnValues.PickedUp.VALUE) && m_enableEditTransportOrder;
             }
             // This is called with false for any status other than U, which locks the document
             // columns and reloads the matrix from the data table.
@@ -1771,7 +1768,6 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             // check.
                             if (tempTransport != null && tempTransport.DocEntry.HasValue)
                             {
-                                // Only checks the version when editing a saved order.
                                 // Loads the saved BO and checks its version. If the version is not the same, it means someone else saved the document the same time, so save cannot continue
                                 baseDocument = transportProvider.GetBO(tempTransport.DocEntry.Value);
                                 // The stored version is compared with the one loaded into the
@@ -1867,20 +1863,20 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             // Totals and the estimated cost fall back to 0 when the text does not
                             // parse. The optional cost fields below fall back to null instead, so
                             // an empty box stays distinguishable from zero.
-                            baseDocument.TotalVolume = DoubleTryParseEditTextValue(m_totalVolumeEditText.Value, out var d1) ? d1 : 0;
-                            baseDocument.TotalWeight = DoubleTryParseEditTextValue(m_totalWeightEditText.Value, out var d2) ? d2 : 0;
-                            baseDocument.LoadingLength = DoubleTryParseEditTextValue(m_loadingLengthEditText.Value, out var d3) ? d3 : 0;
-                            baseDocument.EstimatedCost = DoubleTryParseEditTextValue(m_estimatedCostEditText.Value, out var d4) ? d4 : 0;
+                            baseDocument.TotalVolume = DoubleTryParseEditTextValue(m_totalVolumeEditText.Value, out var totalVolume) ? totalVolume : 0;
+                            baseDocument.TotalWeight = DoubleTryParseEditTextValue(m_totalWeightEditText.Value, out var totalWeight) ? totalWeight : 0;
+                            baseDocument.LoadingLength = DoubleTryParseEditTextValue(m_loadingLengthEditText.Value, out var loadingLength) ? loadingLength : 0;
+                            baseDocument.EstimatedCost = DoubleTryParseEditTextValue(m_estimatedCostEditText.Value, out var estimatedCost) ? estimatedCost : 0;
                             baseDocument.Remarks = m_remarksMultiLineEditText.Value;
                             baseDocument.InvoiceDocNum = string.IsNullOrEmpty(m_invoiceDocNumberEditText.Value) ? null : m_invoiceDocNumberEditText.Value;
                             // The invoice DocEntry is read from the hidden invoice field, which is
                             // bound to the same data source the invoice selection fills.
-                            baseDocument.InvoiceDocEntry = int.TryParse(m_invoiceNumberEditText.Value, out var d5) ? d5 : (int?)null;
-                            baseDocument.TotalAmount = DoubleTryParseEditTextValue(m_totalAmountEditText.Value, out var d6) ? d6 : (double?)null;
-                            baseDocument.DieselTax = DoubleTryParseEditTextValue(m_dieselTaxEditText.Value, out var d7) ? d7 : (double?)null;
-                            baseDocument.Amount = DoubleTryParseEditTextValue(m_amountEditText.Value, out var d8) ? d8 : (double?)null;
-                            baseDocument.Insurance = DoubleTryParseEditTextValue(m_insuranceEditText.Value, out var d9) ? d9 : (double?)null;
-                            baseDocument.ExtraCosts = DoubleTryParseEditTextValue(m_extraCostsEditText.Value, out var d10) ? d10 : (double?)null;
+                            baseDocument.InvoiceDocEntry = int.TryParse(m_invoiceNumberEditText.Value, out var invoiceDocEntry) ? invoiceDocEntry : (int?)null;
+                            baseDocument.TotalAmount = DoubleTryParseEditTextValue(m_totalAmountEditText.Value, out var totalAmount) ? totalAmount : (double?)null;
+                            baseDocument.DieselTax = DoubleTryParseEditTextValue(m_dieselTaxEditText.Value, out var dieselTax) ? dieselTax : (double?)null;
+                            baseDocument.Amount = DoubleTryParseEditTextValue(m_amountEditText.Value, out var amount) ? amount : (double?)null;
+                            baseDocument.Insurance = DoubleTryParseEditTextValue(m_insuranceEditText.Value, out var insurance) ? insurance : (double?)null;
+                            baseDocument.ExtraCosts = DoubleTryParseEditTextValue(m_extraCostsEditText.Value, out var extraCosts) ? extraCosts : (double?)null;
                             DateTime? loadDateValue = null;
                             if (!string.IsNullOrEmpty(m_loadDateEditText.Value))
                             {
@@ -1890,9 +1886,9 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                             baseDocument.LoadDate = loadDateValue;
                             baseDocument.DocNum = string.IsNullOrEmpty(m_routeNumberEditText.Value) ? null : m_routeNumberEditText.Value;
                             baseDocument.SecondDelivery = string.IsNullOrEmpty(m_secondDeliveryEditText.Value) ? null : m_secondDeliveryEditText.Value;
-                            baseDocument.Vertolling = DoubleTryParseEditTextValue(m_vertollingEditText.Value, out var d11) ? d11 : (double?)null;
-                            baseDocument.DeliveryToIsland = DoubleTryParseEditTextValue(m_deliveryToIslandEditText.Value, out var d12) ? d12 : (double?)null;
-                            baseDocument.CashOnDelivery = DoubleTryParseEditTextValue(m_cashOnDeliveryEditText.Value, out var d13) ? d13 : (double?)null;
+                            baseDocument.Vertolling = DoubleTryParseEditTextValue(m_vertollingEditText.Value, out var vertolling) ? vertolling : (double?)null;
+                            baseDocument.DeliveryToIsland = DoubleTryParseEditTextValue(m_deliveryToIslandEditText.Value, out var deliveryToIsland) ? deliveryToIsland : (double?)null;
+                            baseDocument.CashOnDelivery = DoubleTryParseEditTextValue(m_cashOnDeliveryEditText.Value, out var cashOnDelivery) ? cashOnDelivery : (double?)null;
                             // Selected must not be null here as well. LoadFormData always sets the
                             // small vehicle selection from the business object.
                             baseDocument.SmallVehicle = (bool)m_smallVechileConvertor.ConvertColumnToBOProperty(m_smallVechileComboBox.Selected.Value);
@@ -1904,7 +1900,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                                 // The order is closed only after the update, inside the same
                                 // transaction, so the edits and the close are either both stored
                                 // or both lost.
-                                if (m_statusComboBox.Selected.Value == 'C'.ToString())
+                                if (m_statusComboBox.Selected.Value == @"C")
                                 {
                                     transportProvider.CloseDocument(baseDocument);
                                 }
@@ -1972,13 +1968,13 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             using (var ts = TordeniaDbConnection.GetNewTransactionScope())
             using (TordeniaDbConnection connection = TordeniaDbConnectionMgr.GI.GetOpenDbConnection(TordeniaDbConnectionType.Sbo))
             {
-                string vendorName = null, transportStatus = null, status = null;
+                string transporterCardCode = null, transportStatus = null, status = null;
                 DateTime? date = null;
                 int? invoiceId = null;
                 string routeNumber = null;
                 if (!string.IsNullOrEmpty(m_transporterEditText.Value))
                 {
-                    vendorName = m_transporterEditText.Value;
+                    transporterCardCode = m_transporterEditText.Value;
                 }
                 if (!string.IsNullOrEmpty(m_transportStatusComboBox.SelectedValue))
                 {
@@ -2005,7 +2001,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     invoiceId = int.TryParse(m_invoiceNumberEditText.Value, out int value) ? value : (int?)null;
                 }
                 m_chooseFromListDataTable.Clear();
-                string query = SboCommands.GetQueryFindTransportOrder(vendorName, transportStatus, transportOrderId, status, date, invoiceId, routeNumber, m_chooseFromListSelectColumns, connection);
+                string query = SboCommands.GetQueryFindTransportOrder(transporterCardCode, transportStatus, transportOrderId, status, date, invoiceId, routeNumber, m_chooseFromListSelectColumns, connection);
                 m_chooseFromListDataTable.ExecuteQuery(query);
                 // The variable is reused as the result code: null means none, -1 means several,
                 // and a positive value is the one order found.
@@ -2052,18 +2048,18 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             {
                 switch (control.UniqueID)
                 {
-                    case "BTN_CHOO":
+                    case Definitions.CHOOSE_FROM_LIST_BUTTON_ID:
                         control.Visible = !visible;
                         break;
-                    case "PMXMX_02":
-                    case "PMXS_024":
-                    case "PMXC_024":
+                    case Definitions.CHOOSE_FROM_LIST_MATRIX_ID:
+                    case Definitions.FIND_STATIC_TEXT_ID:
+                    case Definitions.FIND_EDIT_TEXT_ID:
                         control.Visible = !visible;
                         break;
-                    case "2":
+                    case Definitions.CANCEL_BUTTON_ID:
                         break;
-                    case "TORDENIA_9999":
-                    case "PMXC_011":
+                    case Definitions.DUMMY_ID:
+                    case Definitions.INVOICE_NUMBER_EDIT_TEXT_ID:
                         break;
                     default:
                         control.Visible = visible;
@@ -2074,7 +2070,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             m_chooseFromListMatrix.Enabled = !visible;
             // In list mode the default button becomes the choose button, so Enter picks the
             // selected order.
-            DefButton = visible ? "1" : "BTN_CHOO";
+            DefButton = visible ? Definitions.OK_BUTTON_ID : Definitions.CHOOSE_FROM_LIST_BUTTON_ID;
             EnableOrDisableMenu("1290", visible);
             EnableOrDisableMenu("1289", visible);
             EnableOrDisableMenu("1288", visible);
@@ -2223,12 +2219,12 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
                     {
                         new ReportParameter(@"docEntry", CurrentTransportOrder.DocEntry.Value)
                     };
-                    var rec = new TordeniaSelectReportForm(Parent, null);
-                    rec.ReportType = SelectReportType.fromPreConfig;
-                    rec.ReportTypeCode = @"RB-TOREP";
-                    rec.ReportParameters = reportParameters;
-                    rec.SetModalForParentForm(this);
-                    Parent.AddUserForm(rec);
+                    var selectReportForm = new TordeniaSelectReportForm(Parent, null);
+                    selectReportForm.ReportType = SelectReportType.fromPreConfig;
+                    selectReportForm.ReportTypeCode = TordeniaReportTypeCodesRB.TRANSPORT_ORDER_REPORT_TYPE_CODE;
+                    selectReportForm.ReportParameters = reportParameters;
+                    selectReportForm.SetModalForParentForm(this);
+                    Parent.AddUserForm(selectReportForm);
                 }
             }
         }
@@ -2341,8 +2337,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.AddOnPlugin.Forms
             {
                 if (ValidateData())
                 {
-                    bool save = SaveFormData(CurrentTransportOrder);
-                    return save;
+                    return SaveFormData(CurrentTransportOrder);
                 }
                 return false;
             }
