@@ -34,7 +34,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
             var builder = dbConn.DbTool.GetQueryBuilder();
             // A null transport entry is replaced by 0, so every branch of the union still gets a
             // WHERE clause and filters on DocEntry 0 instead of dropping the filter.
-            int tranportDocEntryFilter = transportDocEntry.HasValue ? transportDocEntry.Value : 0;
+            int transportDocEntryFilter = transportDocEntry.HasValue ? transportDocEntry.Value : 0;
             // The cast to NVARCHAR(11) gives all three union branches the same text type for
             // LineNum. Eleven characters hold any int, including the sign of -2147483648. Because
             // the final ORDER BY runs on this text column, lines sort as strings: "10" comes
@@ -66,7 +66,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
                          .And.EscTableColumnName("CRD1", "CardCode").Eq.EscTableColumnName("ODLN", "CardCode").CRLF
                          .And.EscTableColumnName("CRD1", "AdresType").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue("S", dbConn.DbCultureInfo)).CRLF
                          .LeftJoin.EscTableName("OCRY").On.EscTableColumnName("OCRY", "Code").Eq.EscTableColumnName("CRD1", "Country").CRLF
-                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(tranportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
+                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
 
                      .Union.All.CRLF
                      .Select.Append(lineNumField).Comma.CRLF.EscTableColumnName("TORDENIA_TOLI_RB", "BaseType").Comma.CRLF.Append(baseEntryField).Comma.CRLF
@@ -85,7 +85,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
                          .And.EscTableColumnName("CRD1", "CardCode").Eq.EscTableColumnName("OWTR", "CardCode").CRLF
                          .And.EscTableColumnName("CRD1", "AdresType").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue("S", dbConn.DbCultureInfo)).CRLF
                          .LeftJoin.EscTableName("OCRY").On.EscTableColumnName("OCRY", "Code").Eq.EscTableColumnName("CRD1", "Country").CRLF
-                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(tranportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
+                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
 
                      .Union.All.CRLF
                      .Select.Append(lineNumField).Comma.CRLF.EscTableColumnName("TORDENIA_TOLI_RB", "BaseType").Comma.CRLF.Append(baseEntryField).Comma.CRLF
@@ -104,7 +104,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
                          .And.EscTableColumnName("CRD1", "CardCode").Eq.EscTableColumnName("ORRR", "CardCode").CRLF
                          .And.EscTableColumnName("CRD1", "AdresType").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue("S", dbConn.DbCultureInfo)).CRLF
                          .LeftJoin.EscTableName("OCRY").On.EscTableColumnName("OCRY", "Code").Eq.EscTableColumnName("CRD1", "Country").CRLF
-                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(tranportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
+                     .Where.EscTableColumnName("TORDENIA_TOLI_RB", "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transportDocEntryFilter, dbConn.DbCultureInfo)).CRLF
 
                      .OrderBy.EscColumnName("LineNum");
             return builder.ToString();
@@ -115,10 +115,10 @@ namespace Fensanix.Sbo.Logex.EvdeDex
         /// </summary>
         /// <param name="tableName">Name of table in the DB.</param>
         /// <param name="docEntry">DocEntry of the row.</param>
-        /// <param name="tranportOrderDocEntry">DocEntry of the transport order.</param>
+        /// <param name="transportOrderDocEntry">DocEntry of the transport order.</param>
         /// <param name="dbTool"></param>
         /// <returns>update query that updates link to transport order</returns>
-        internal static string UpdateTransportOrderNumber(string tableName, int docEntry, int? tranportOrderDocEntry, DbTool dbTool)
+        internal static string UpdateTransportOrderNumber(string tableName, int docEntry, int? transportOrderDocEntry, DbTool dbTool)
         {
             // When no transport order entry is given, the SQL NULL literal is written, so the
             // update clears the link instead of setting a value.
@@ -129,7 +129,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex
             // U_TORDENIA_RB_TROR column.
             builder.Update.EscTableName(tableName)
                    .CRLF.Set.EscTableColumnName(tableName, "U_TORDENIA_RB_TROR").Eq.Append(
-                        (tranportOrderDocEntry.HasValue) ? SqlCommandHelper.FormatAndEscapeColumnValue(tranportOrderDocEntry.Value, dbTool.CultureInfo) : nullValue)
+                        (transportOrderDocEntry.HasValue) ? SqlCommandHelper.FormatAndEscapeColumnValue(transportOrderDocEntry.Value, dbTool.CultureInfo) : nullValue)
                    .Where.EscTableColumnName(tableName, "DocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(docEntry, dbTool.CultureInfo));
 
             return builder.ToString();
@@ -348,48 +348,48 @@ namespace Fensanix.Sbo.Logex.EvdeDex
 
             // This flag is shared by all optional filters through AddCondition. It must start as
             // true, or the first filter would begin with AND.
-            bool firstConidition = true;
+            bool firstCondition = true;
 
             // Transporter and route number are skipped only when null or empty. A whitespace-only
             // value still becomes a filter. Status and document status are skipped when
             // whitespace-only too.
             if (!string.IsNullOrEmpty(transporter))
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("TransporterCardCode").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transporter, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("TransporterCardCode").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transporter, dbConn.DbCultureInfo));
             }
 
             if (!string.IsNullOrEmpty(routeNumber))
             {
                 // The route number is compared as a formatted string value against DocNum.
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("DocNum").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(routeNumber, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("DocNum").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(routeNumber, dbConn.DbCultureInfo));
             }
 
             if (!string.IsNullOrWhiteSpace(transportStatus))
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("TransportStatus").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transportStatus, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("TransportStatus").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(transportStatus, dbConn.DbCultureInfo));
             }
             
             if (docEntry.HasValue)
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("DocEntry")
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("DocEntry")
                        .Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(docEntry, dbConn.DbCultureInfo));
             }
 
             if (!string.IsNullOrWhiteSpace(docStatus))
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("DocStatus").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(docStatus, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("DocStatus").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(docStatus, dbConn.DbCultureInfo));
             }
 
             // The load date must equal the given value exactly. Its formatting is decided by
             // FormatAndEscapeColumnValue and the database culture.
             if (loadDate.HasValue)
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("LoadDate").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(loadDate, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("LoadDate").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(loadDate, dbConn.DbCultureInfo));
             }
 
             if (invoiceNumber.HasValue)
             {
-                builder.CRLF.Append(AddCondition(ref firstConidition)).EscColumnName("InvoiceDocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(invoiceNumber, dbConn.DbCultureInfo));
+                builder.CRLF.Append(AddCondition(ref firstCondition)).EscColumnName("InvoiceDocEntry").Eq.Append(SqlCommandHelper.FormatAndEscapeColumnValue(invoiceNumber, dbConn.DbCultureInfo));
             }
             // Without any filter, the query returns every transport order, ordered by DocEntry.
             builder.CRLF.OrderBy.EscColumnName("DocEntry");

@@ -19,7 +19,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       {
       }
 
-      #region Public poperties
+      #region Public properties
 
       /// <summary>
       /// Field name, type and size must stay equal to the TransporterCode constants in
@@ -28,7 +28,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       [SboColumnDefinition("U_TORDENIA_RB_TRCD", "Transporter code", SboFieldType.db_Alpha, 50, SboFieldSubType.st_None)]
       public string TransporterCode { get; set; }
 
-      #endregion Public poperties
+      #endregion Public properties
 
       #endregion Public members
    }

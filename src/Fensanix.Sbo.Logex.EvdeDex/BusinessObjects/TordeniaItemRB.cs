@@ -18,7 +18,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       {
       }
 
-      #region Public poperties
+      #region Public properties
 
       /// <summary>
       /// Stored as a float with the quantity subtype; this per-item value is separate from the
@@ -27,7 +27,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       [SboColumnDefinition("U_TORDENIA_RB_LOADING_MTR", "Loading length", SboFieldType.db_Float, FieldSubType = SboFieldSubType.st_Quantity)]
       public double LoadingLength { get; set; }
 
-      #endregion Public poperties
+      #endregion Public properties
 
       #endregion Public members
    }

@@ -39,7 +39,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       private double? m_totalAmount;
       private string m_secondDelivery;
       private double? m_dieselTax;
-      private double? m_Amount;
+      private double? m_amount;
       private double? m_insurance;
       private double? m_vertolling;
       private double? m_deliveryToIsland;
@@ -260,11 +260,11 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects
       {
          get
          {
-            return m_Amount;
+            return m_amount;
          }
          set
          {
-            m_Amount = value;
+            m_amount = value;
          }
       }
 

@@ -76,29 +76,29 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
             base.AddLine(bo, line);
 
             TordeniaTransportOrderRB boTransportOrder = bo as TordeniaTransportOrderRB;
-            TordeniaTransportOrderLineRB line2 = line as TordeniaTransportOrderLineRB;
+            TordeniaTransportOrderLineRB transportOrderLine = line as TordeniaTransportOrderLineRB;
 
-            string queryUpdateInvoice = null;
+            string queryUpdateBaseDocument = null;
             // Base types 15, 67 and 234000031 map to the delivery (ODLN), transfer (OWTR) and
             // return request (ORRR) tables; any other base type leaves no update.
-            switch (line2.BaseType)
+            switch (transportOrderLine.BaseType)
             {
                 case "15":
-                    queryUpdateInvoice = "ODLN";
+                    queryUpdateBaseDocument = "ODLN";
                     break;
                 case "67":
-                    queryUpdateInvoice = "OWTR";
+                    queryUpdateBaseDocument = "OWTR";
                     break;
                 case "234000031":
-                    queryUpdateInvoice = "ORRR";
+                    queryUpdateBaseDocument = "ORRR";
                     break;
             }
 
-            if (!string.IsNullOrEmpty(queryUpdateInvoice))
+            if (!string.IsNullOrEmpty(queryUpdateBaseDocument))
             {
                 // A missing BaseEntry becomes -1, so the update targets a DocEntry of -1.
-                queryUpdateInvoice = SboCommands.UpdateTransportOrderNumber(queryUpdateInvoice, line2.BaseEntry ?? -1, boTransportOrder.DocEntry, Connection.DbTool);
-                SboRecordsetHelper.RunQueryNoReturn(s_log, queryUpdateInvoice, Connection);
+                queryUpdateBaseDocument = SboCommands.UpdateTransportOrderNumber(queryUpdateBaseDocument, transportOrderLine.BaseEntry ?? -1, boTransportOrder.DocEntry, Connection.DbTool);
+                SboRecordsetHelper.RunQueryNoReturn(s_log, queryUpdateBaseDocument, Connection);
             }
         }
 
@@ -143,26 +143,26 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
         {
             base.DeleteLine(line);
 
-            TordeniaTransportOrderLineRB line2 = line as TordeniaTransportOrderLineRB;
+            TordeniaTransportOrderLineRB transportOrderLine = line as TordeniaTransportOrderLineRB;
 
-            string queryUpdateInvoice = null;
-            switch (line2.BaseType)
+            string queryUpdateBaseDocument = null;
+            switch (transportOrderLine.BaseType)
             {
                 case "15":
-                    queryUpdateInvoice = "ODLN";
+                    queryUpdateBaseDocument = "ODLN";
                     break;
                 case "67":
-                    queryUpdateInvoice = "OWTR";
+                    queryUpdateBaseDocument = "OWTR";
                     break;
                 case "234000031":
-                    queryUpdateInvoice = "ORRR";
+                    queryUpdateBaseDocument = "ORRR";
                     break;
             }
 
-            if (!string.IsNullOrEmpty(queryUpdateInvoice))
+            if (!string.IsNullOrEmpty(queryUpdateBaseDocument))
             {
-                queryUpdateInvoice = SboCommands.UpdateTransportOrderNumber(queryUpdateInvoice, line2.BaseEntry ?? -1, null, Connection.DbTool);
-                SboRecordsetHelper.RunQueryNoReturn(s_log, queryUpdateInvoice, Connection);
+                queryUpdateBaseDocument = SboCommands.UpdateTransportOrderNumber(queryUpdateBaseDocument, transportOrderLine.BaseEntry ?? -1, null, Connection.DbTool);
+                SboRecordsetHelper.RunQueryNoReturn(s_log, queryUpdateBaseDocument, Connection);
             }
         }
         protected override void CloseLine(TordeniaTransportOrderLineRB line)
@@ -184,9 +184,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
         public TordeniaTransportOrderInfoRB getTransportOrderInfo(List<DocumentRef> documentRefs)
         {
             List<int> documentDeliveryNoteEntries = new List<int>();
-            List<int> documentIntransferEntries = new List<int>();
-            List<int> documentPurchaseReturnEntries = new List<int>();
-            TordeniaTransportOrderInfoRB transportOrderInfo;
+            List<int> documentInventoryTransferEntries = new List<int>();
+            List<int> documentReturnRequestEntries = new List<int>();
 
             foreach (DocumentRef documentRef in documentRefs)
             {
@@ -196,15 +195,15 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
                         documentDeliveryNoteEntries.Add(documentRef.DocEntry);
                         break;
                     case "67":
-                        documentIntransferEntries.Add(documentRef.DocEntry);
+                        documentInventoryTransferEntries.Add(documentRef.DocEntry);
                         break;
                     case "234000031":
-                        documentPurchaseReturnEntries.Add(documentRef.DocEntry);
+                        documentReturnRequestEntries.Add(documentRef.DocEntry);
                         break;
 
                 }
             }
-            transportOrderInfo = new TordeniaTransportOrderInfoRB();
+            TordeniaTransportOrderInfoRB transportOrderInfo = new TordeniaTransportOrderInfoRB();
 
             // Types are handled in this order, so ShipToAddress and ShippingID come from the last
             // type present, e.g. a return request overrides a delivery.
@@ -213,14 +212,14 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
                 getTransportOrderInfoDetails(documentDeliveryNoteEntries, "15", ref transportOrderInfo);
             }
 
-            if (documentIntransferEntries.Count > 0)
+            if (documentInventoryTransferEntries.Count > 0)
             {
-                getTransportOrderInfoDetails(documentIntransferEntries, "67", ref transportOrderInfo);
+                getTransportOrderInfoDetails(documentInventoryTransferEntries, "67", ref transportOrderInfo);
             }
 
-            if (documentPurchaseReturnEntries.Count > 0)
+            if (documentReturnRequestEntries.Count > 0)
             {
-                getTransportOrderInfoDetails(documentPurchaseReturnEntries, "234000031", ref transportOrderInfo);
+                getTransportOrderInfoDetails(documentReturnRequestEntries, "234000031", ref transportOrderInfo);
             }
 
             return transportOrderInfo;
@@ -233,9 +232,7 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
         /// <param name="docType"></param>
         public void getTransportOrderInfoDetails(List<int> docEntries, string docType, ref TordeniaTransportOrderInfoRB transportOrderInfo)
         {
-            string query = null;
-
-            query = SboCommands.GetQueryGetInfoTransportOrder(docEntries, docType, Connection);
+            string query = SboCommands.GetQueryGetInfoTransportOrder(docEntries, docType, Connection);
 
             using (ISboRecordset rs = SboRecordsetHelper.RunQuery(s_log, query, Connection))
             {
@@ -251,25 +248,25 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
             query = SboCommands.GetQueryGetVolumeWeightTransportOrder(docEntries, docType, Connection);
             using (ISboRecordset rs = SboRecordsetHelper.RunQuery(s_log, query, Connection))
             {
-                double totalvolume = 0;
-                double totalweight = 0;
+                double totalVolume = 0;
+                double totalWeight = 0;
                 double loadingLength = 0;
-                int? LUID = null;
+                int? luid = null;
 
                 TordeniaDictionary<string, double> intermediateBoxes = new TordeniaDictionary<string, double>();
                 while (!rs.EoF)
                 {
-                    LUID = rs.GetTypedValue<int?>("LUID");
+                    luid = rs.GetTypedValue<int?>("LUID");
 
-                    LUID = LUID ?? 0;                    
+                    luid = luid ?? 0;                    
                     // A logistic unit is counted once however many rows it spans; rows without one
                     // (LUID 0) are all counted. E.g. rows with LUID 5, 5, 0, 0 add three rows'
                     // figures.
-                    if (LUID == 0 || !intermediateBoxes.ContainsKey(LUID.Value.ToString()))
+                    if (luid == 0 || !intermediateBoxes.ContainsKey(luid.Value.ToString()))
                     {
-                        intermediateBoxes[LUID.Value.ToString()] = 0;
-                        totalvolume += rs.GetTypedValue<double>("TotalVolume");
-                        totalweight += rs.GetTypedValue<double>("TotalWeight");
+                        intermediateBoxes[luid.Value.ToString()] = 0;
+                        totalVolume += rs.GetTypedValue<double>("TotalVolume");
+                        totalWeight += rs.GetTypedValue<double>("TotalWeight");
                         loadingLength += rs.GetTypedValue<double>("LoadingMeter");
                     }
 
@@ -277,8 +274,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Providers
                 }
 
                 // Added rather than assigned so the totals of several document types sum.
-                transportOrderInfo.TotalVolume += totalvolume;
-                transportOrderInfo.TotalWeight += totalweight;
+                transportOrderInfo.TotalVolume += totalVolume;
+                transportOrderInfo.TotalWeight += totalWeight;
                 transportOrderInfo.LoadingLength += loadingLength;
             }
 

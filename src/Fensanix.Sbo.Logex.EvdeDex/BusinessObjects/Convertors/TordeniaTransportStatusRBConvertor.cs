@@ -21,8 +21,8 @@ namespace Fensanix.Sbo.Logex.EvdeDex.BusinessObjects.Convertors
          Validate.IsNotNull(columnValue, "columnValue");
          Validate.IsOfType(columnValue.GetType(), "columnValue", typeof(string));
 
-         var model = columnValue as string;
-         switch (model)
+         var statusCode = columnValue as string;
+         switch (statusCode)
          {
             case "U": return TordeniaTransportStatusRB.Unknown;
             case "N": return TordeniaTransportStatusRB.NotPickedUp;

@@ -220,17 +220,17 @@ namespace Fensanix.Sbo.Logex.EvdeDex.Extensions.Interfacing
                                 else
                                 {
                                     // if records for this BaseLine already exist, but are not enough, then delete them and re-add them
-                                    var x = from r in tbl.AsEnumerable()
+                                    var advanceLockingRows = from r in tbl.AsEnumerable()
                                             where r.Field<int>("U_RB_BaseEntry") == docEntry
                                                     && r.Field<int>("U_RB_BaseLine") == lineNum
                                                     && r.Field<int>("U_RB_BaseType") == Convert.ToInt32("17")
                                             select r;
                                     // The Quantity column is read as decimal and converted to
                                     // double for the comparison.
-                                    double res = (double)x.ToList().Sum(r => r.Field<decimal>("Quantity"));
-                                    if (res != qtyDiff)
+                                    double advanceLockedQty = (double)advanceLockingRows.ToList().Sum(r => r.Field<decimal>("Quantity"));
+                                    if (advanceLockedQty != qtyDiff)
                                     {
-                                        if (res != 0.0)
+                                        if (advanceLockedQty != 0.0)
                                         {
                                             DeleteLines(docEntry, lineNum, "17", conn);
                                         }
