@@ -118,10 +118,8 @@ namespace AddUpdateScript
                 // Scripts are read from the assembly that holds SboCommands, not from this
                 // program.
                 var currentAssembly = Assembly.GetAssembly(typeof(Fensanix.Sbo.Logex.EvdeDex.SboCommands));
-                string viewName;
-                string viewResourcePath;
-                viewName = "TORDENIA_RB_TRANSPORT_REQUEST";
-                viewResourcePath = "Fensanix.Sbo.Logex.EvdeDex.Scripts.Views." + viewName + ".sql";
+                string viewName = "TORDENIA_RB_TRANSPORT_REQUEST";
+                string viewResourcePath = "Fensanix.Sbo.Logex.EvdeDex.Scripts.Views." + viewName + ".sql";
                 // The view resource name is built from the view name, so the embedded .sql file
                 // must be named exactly after the view.
                 connSql.DbTool.CreateUpdateView(viewName, PreprocessSqlScript(ResourceHelper.ReadResourceContentAsString(currentAssembly, viewResourcePath), connSql));
@@ -141,35 +139,35 @@ namespace AddUpdateScript
         /// </summary>
         private static void AddUpdateExtension(string code, string name, Type type, string extensionTypeCode, TordeniaDbConnectionSql conn)
         {
-            var exProv = new TordeniaExtensionProvider(conn);
-            TordeniaExtension ex = null;
+            var extensionProvider = new TordeniaExtensionProvider(conn);
+            TordeniaExtension extension = null;
             try
             {
                 bool newObject = false;
-                ex = exProv.GetBO(code);
-                if (ex == null)
+                extension = extensionProvider.GetBO(code);
+                if (extension == null)
                 {
                     newObject = true;
-                    ex = exProv.GetNewBO();
-                    ex.Code = code;
+                    extension = extensionProvider.GetNewBO();
+                    extension.Code = code;
                 }
-                ex.Name = name;
-                ex.ExtensionTypeCode = extensionTypeCode;
-                ex.Type = ReflectionHelper.GetTypeAndAssemblyName(type);
+                extension.Name = name;
+                extension.ExtensionTypeCode = extensionTypeCode;
+                extension.Type = ReflectionHelper.GetTypeAndAssemblyName(type);
                 if (newObject)
                 {
-                    exProv.AddBO(ex);
+                    extensionProvider.AddBO(extension);
                 }
                 else
                 {
-                    exProv.UpdateBO(ex);
+                    extensionProvider.UpdateBO(extension);
                 }
             }
             finally
             {
-                if (ex != null)
+                if (extension != null)
                 {
-                    ex.Dispose();
+                    extension.Dispose();
                 }
             }
         }
